@@ -42,7 +42,7 @@ namespace UnityEngine
             foreach (var go in objects.ToArray()) go.destroyed = true;
             foreach (var mb in behaviours) mb.destroyed = true;
             objects.Clear(); behaviours.Clear(); destroys.Clear(); routines.Clear(); invokes.Clear();
-            pendingLoad = null; FrameHooks = null; FixedHooks = null; ResetHooks?.Invoke();
+            pendingLoad = null; ResetHooks?.Invoke();
             Time.Reset(); Input.EndFrame(); PlayerPrefs.Load(); SceneManagement.SceneManager.ResetState(); Application.quitRequested = false;
         }
         /// <summary>Stand-in parts that hold state of their own clear it here on Reset.</summary>

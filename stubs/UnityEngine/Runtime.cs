@@ -345,15 +345,21 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation { prog = 0.9f };
-            void check()
-            {
-                if (!op.allowSceneActivation) return;
-                Engine.FrameHooks -= check;
-                Engine.pendingLoad = () => { Activate(sceneName, mode); op.prog = 1f; op.done = true; };
-            }
-            Engine.FrameHooks += check;
+            loading.Add((sceneName, mode, op));
             return op;
         }
+
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> loading = new List<(string, LoadSceneMode, AsyncOperation)>();
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => Engine.FrameHooks += () =>
+        {
+            foreach (var l in loading.ToArray())
+                if (l.op.allowSceneActivation)
+                {
+                    loading.Remove(l);
+                    Engine.pendingLoad = () => { Activate(l.name, l.mode); l.op.prog = 1f; l.op.done = true; };
+                }
+        };
 
         static void Activate(string sceneName, LoadSceneMode mode)
         {
@@ -364,6 +370,6 @@ namespace UnityEngine.SceneManagement
             if (t != null) root.AddComponent(t);
             sceneLoaded?.Invoke(new Scene(sceneName), mode);
         }
-        internal static void ResetState() { activeName = "Boot"; sceneLoaded = null; }
+        internal static void ResetState() { activeName = "Boot"; sceneLoaded = null; loading.Clear(); }
     }
 }

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("UnityStandIn")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+de3b3e4a141b4ba8b81909867ba954503ad0d1b6")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+234103b753dea0b712980bfc473bbaf70300c17e")]
 [assembly: System.Reflection.AssemblyProductAttribute("UnityStandIn")]
 [assembly: System.Reflection.AssemblyTitleAttribute("UnityStandIn")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
