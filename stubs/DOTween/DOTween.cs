@@ -40,10 +40,9 @@ namespace DG.Tweening
             Engine.FrameHooks += UpdateAll;
             Engine.ResetHooks += () =>
             {
-                // Engine.Reset has cleared FrameHooks: forget every tween and hook in again.
+                // A new start of the player: forget every tween.
                 active.Clear();
                 random = new System.Random(1);
-                Engine.FrameHooks += UpdateAll;
             };
         }
 
