@@ -72,7 +72,7 @@ namespace UnityEngine
         internal static void Init()
         {
             Engine.FrameHooks += Sweep;
-            Engine.ResetHooks += () => { sounding.Clear(); Engine.FrameHooks += Sweep; };
+            Engine.ResetHooks += () => sounding.Clear();
         }
     }
 }

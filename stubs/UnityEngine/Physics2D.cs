@@ -205,7 +205,7 @@ namespace UnityEngine
         internal static void Install()
         {
             Engine.FixedHooks += Step;
-            Engine.ResetHooks += () => { touching.Clear(); particleTouching.Clear(); Engine.FixedHooks += Step; };
+            Engine.ResetHooks += () => { touching.Clear(); particleTouching.Clear(); };
             Engine.ComponentDestroyed += c =>
             {
                 if (c is Collider2D col)
