@@ -168,7 +168,7 @@ namespace Spine.Unity
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
-            Engine.ResetHooks += () => { players.Clear(); hooked = false; };   // Reset has dropped FrameHooks
+            Engine.ResetHooks += () => players.Clear();
         }
 #pragma warning restore CA2255
 
