@@ -748,7 +748,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             mainHero.GetComponent<HealthSystem>().AddMp(1 + 0.05f * comboCount);
 
-            float targetEnergy = UserManager.Instance.userData.heroes[firstHeroName].energyAcSpeed;
+            float targetEnergy = (float)UserManager.Instance.userData.heroes[firstHeroName].energyAcSpeed;
             float addEnergyPower = UserManager.Instance.userData.fieryDragon.dragonAddEnergyRecovery;
 
             targetEnergy *= (1f + addEnergyPower);

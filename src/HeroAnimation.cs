@@ -397,7 +397,7 @@ public class HeroAnimation : MonoBehaviour
     /// ignored so a running loop is not restarted. For example, PlayAnim("stand", true) while
     /// already standing does nothing.
     /// </summary>
-    public void PlayAnim(string animName, bool loop)
+    public void PlayAnim(string animName, bool loop = false)
     {
         if (heroControl && heroControl.isUncontrolled && animName == "hurt")
         {

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Helper;
 using DG.Tweening;
+using AI.FSM;
 
 public class SkillManager : MonoBehaviour {
 
