@@ -39,8 +39,7 @@ namespace UnityEngine
         /// <summary>Forgets every object and timer: a fresh start of the player (tests call it between runs).</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToArray()) go.destroyed = true;
-            foreach (var mb in behaviours) mb.destroyed = true;
+            foreach (var go in objects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); destroys.Clear(); routines.Clear(); invokes.Clear();
             pendingLoad = null; ResetHooks?.Invoke();
             Time.Reset(); Input.EndFrame(); PlayerPrefs.Load(); SceneManagement.SceneManager.ResetState(); Application.quitRequested = false;
@@ -75,10 +74,10 @@ namespace UnityEngine
             c.Attach(go);
             go.components.Add(c);
             InitFields(c, go.placeholder);
-            if (c is MonoBehaviour mb)
+            if (c is MonoBehaviour mb && go.live)
             {
                 behaviours.Add(mb);
-                if (go.live && go.activeInHierarchy) Wake(mb);
+                if (go.activeInHierarchy) Wake(mb);
             }
             return c;
         }
