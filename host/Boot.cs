@@ -27,7 +27,7 @@ namespace GameHost
             if (saveFolder != null) Application.persistentDataPath = saveFolder;
             else PlayerPrefs.Load();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent(Engine.ConcreteOf(typeof(Camera)));
+            camera.AddComponent<Camera>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             GameObject gameRoot = null;
             foreach (var name in Roots)
@@ -67,7 +67,7 @@ namespace GameHost
         {
             var b = FindButton(name);
             if (b == null) { Console.WriteLine("no active button " + name); return false; }
-            b.Click();
+            if (!b.Click()) { Console.WriteLine("button " + name + " does not take the click"); return false; }
             Engine.Step();
             return true;
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GameTests
@@ -9,13 +10,14 @@ namespace GameTests
         public void FirstRunShowsCoverThenIntroThenLoadsThePrologue()
         {
             Start();
-            Assert.Contains("[GameRoot/", Screen);
-            Assert.Contains("startBtn]", Screen);
+            Assert.Contains("CoverPagePanel(Clone)/startBtn]", Screen);
             Click("startBtn");
             Wait(2);
-            Assert.Contains("IntroductionManager/introduction:", Screen);
-            Wait(20);
-            Assert.Equal("Loading", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Loading" ? "Loading" : UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Substring(0, 5) == "Level" ? "Loading" : UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Contains("IntroductionManager/introduction: ", Screen);
+            Wait(8);
+            Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+            Wait(10);
+            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
         }
     }
 }

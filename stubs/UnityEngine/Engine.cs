@@ -417,9 +417,14 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance(FrameStep);
-            foreach (var mb in behaviours.ToArray())
-                if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledFlag && mb.go.live && mb.go.activeInHierarchy)
-                { mb.started = true; Call(mb, "Start"); }
+            // Objects made by a Start get theirs before the first Update too.
+            for (bool any = true; any;)
+            {
+                any = false;
+                foreach (var mb in behaviours.ToArray())
+                    if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledFlag && mb.go.live && mb.go.activeInHierarchy)
+                    { mb.started = true; any = true; Call(mb, "Start"); }
+            }
             if (Time.timeScale > 0)
             {
                 Broadcast("FixedUpdate");
