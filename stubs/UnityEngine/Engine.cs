@@ -125,12 +125,22 @@ namespace UnityEngine
                     {
                         var concrete = ConcreteOf(ft);
                         if (concrete.IsAbstract || concrete == typeof(Component) || concrete == typeof(MonoBehaviour) || concrete == typeof(Behaviour)) continue;
+                        // A script that the object or one above it carries is what the scene would link.
+                        var above = IsEngineType(ft) ? null : Above(owner.go, ft);
+                        if (above != null) { f.SetValue(target, above); continue; }
                         var child = BlankChild(owner.go, f.Name);
                         f.SetValue(target, ft == typeof(GameObject) ? child : (object)child.GetComponent(concrete) ?? child.AddComponent(concrete));
                     }
                 }
             }
             finally { fillDepth--; }
+        }
+
+        static Component Above(GameObject go, Type t)
+        {
+            for (var tr = go.transform; tr != null; tr = tr.parent)
+                foreach (var c in tr.gameObject.components) if (t.IsInstanceOfType(c)) return c;
+            return null;
         }
 
         /// <summary>A blank placeholder child of that name (see README: placeholders).</summary>
