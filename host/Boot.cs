@@ -40,19 +40,30 @@ namespace GameHost
             Engine.Step();
         }
 
-        /// <summary>What a new process has: every static field of the game's classes back at its first value.</summary>
+        static Dictionary<FieldInfo, object> firstValues;
+
+        /// <summary>What a new process has: every static field of the game's classes back at its first value
+        /// (read once, before the game first runs; collections come back new and empty).</summary>
         static void ResetStatics()
         {
-            foreach (var t in typeof(GameRoot).Assembly.GetTypes())
+            var fields = typeof(GameRoot).Assembly.GetTypes()
+                .Where(t => !t.IsGenericTypeDefinition)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                .Concat(typeof(GameRoot).Assembly.GetTypes()
+                    .Where(t => t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Helper.MonoSingleton<>))
+                    .SelectMany(t => t.BaseType.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)));
+            if (firstValues == null)
             {
-                if (t.IsGenericTypeDefinition) continue;
-                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                t.TypeInitializer?.Invoke(null, null);
+                firstValues = new Dictionary<FieldInfo, object>();
+                foreach (var f in fields) firstValues[f] = f.GetValue(null);
             }
-            foreach (var t in typeof(GameRoot).Assembly.GetTypes().Where(t => t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Helper.MonoSingleton<>)))
-                foreach (var f in t.BaseType.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                    f.SetValue(null, null);
+            foreach (var pair in firstValues)
+            {
+                object v = pair.Value;
+                if (v is System.Collections.ICollection && !(v is Array)) v = Activator.CreateInstance(v.GetType());
+                pair.Key.SetValue(null, v);
+            }
         }
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
