@@ -170,8 +170,6 @@ public class GameManager : MonoSingleton<GameManager>
         Invoke("ShowStartDialogue", 1.5f);
 
         GlobalAudioPlayer.PlayMusic("Chapter" + choicedChapterIndex + "Music");
-
-        InitGameDrop();
     }
 
     /// <summary>
@@ -203,6 +201,7 @@ public class GameManager : MonoSingleton<GameManager>
         InitHeroName();
         InitHeros();
         InitEnemys();
+        InitGameDrop();
     } 
 
     /// <summary>
