@@ -93,10 +93,6 @@ namespace GameTests
         void EnterLevel(params Func<GameObject>[][] waveMakers)
         {
             Start();
-            // Work-around, to go when host/Boot.cs is mended: Boot.ResetStatics nulls static fields and
-            // TypeInitializer.Invoke does not run an initialiser twice, so EventCenter's tables are left null.
-            foreach (var f in typeof(EventCenter).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
-                f.SetValue(null, f.GetValue(null) ?? Activator.CreateInstance(f.FieldType));
             FillGamingPanel();
             GM.choicedChapterIndex = 1;
             GM.choicedLevelIndex = 1;
