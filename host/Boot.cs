@@ -70,7 +70,7 @@ namespace GameHost
 
         /// <summary>The active Button whose object has that name or path (ending), or null.</summary>
         public static Button FindButton(string name) =>
-            UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name || PathOf(b.transform).EndsWith("/" + name))
+            UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name || PathOf(b.transform) == name || PathOf(b.transform).EndsWith("/" + name))
             ?? UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name.Equals(name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>Clicks an active Button by name or path, then runs a frame. False when there is none.</summary>
