@@ -635,8 +635,8 @@ public class FieryDragonPanel : BasePanel
     {
         int level = UserManager.Instance.userData.fieryDragon.dragonLevel;
         dragonLevel_1.text = dragonLevel_2.text = UserManager.Instance.userData.fieryDragon.dragonStage + level + "级";
-        dragonExp.value = UserManager.Instance.userData.fieryDragon.dragonExp;
         dragonExp.maxValue = UserManager.Instance.userData.fieryDragon.upgradeNeedExp;
+        dragonExp.value = UserManager.Instance.userData.fieryDragon.dragonExp;
         dragonExpCount.text = "(" + dragonExp.value + "/" + dragonExp.maxValue + ")";
 
         greenBlockCount.text = "x" + UserManager.Instance.userData.greenBlockCount;

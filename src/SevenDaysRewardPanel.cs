@@ -51,17 +51,6 @@ public class SevenDaysRewardPanel : BasePanel
 
         //返回按钮监听
         returnBtn.onClick.AddListener(ClosePanel);
-
-        //任务事件监听，累计任务次数
-        for (int index = 0; index < UserManager.Instance.userData.missions.Length; index++)
-        {
-            var i = index;
-
-            EventCenter.AddListener(UserManager.Instance.userData.missions[i].missionLabel, () =>
-            {
-                UserManager.Instance.userData.missions[i].currentTimes++;
-            });
-        }
     }
 
     /// <summary>
