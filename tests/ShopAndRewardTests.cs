@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using GameHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,31 +9,6 @@ namespace GameTests
 {
     public class ShopAndRewardTests : Play
     {
-        static readonly FieldInfo labels = typeof(EventCenter).GetField("labelTable", BindingFlags.Static | BindingFlags.NonPublic);
-
-        /// <summary>Boot.Start; while the host's reset leaves static initialisers unrun (.NET skips TypeInitializer.Invoke
-        /// on an initialised class, so EventCenter's tables stay null), the same start with them run again.</summary>
-        protected new void Start()
-        {
-            typeof(Boot).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            if (labels.GetValue(null) != null) { base.Start(); return; }
-            Engine.Reset();
-            typeof(Boot).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            foreach (var t in typeof(GameRoot).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && t.TypeInitializer != null))
-            {
-                var m = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
-                var il = m.GetILGenerator(); il.Emit(OpCodes.Call, t.TypeInitializer); il.Emit(OpCodes.Ret);
-                m.Invoke(null, null);
-            }
-            Application.persistentDataPath = Save;
-            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            GameObject root = null;
-            foreach (var n in Boot.Roots) { var go = Engine.CreatePlaceholder(n, Engine.ProjectType(n)); if (n == "GameRoot") root = go; }
-            foreach (var n in Boot.UnderGameRoot) Engine.BlankChild(root, n).AddComponent(Engine.ProjectType(n));
-            Engine.Step();
-        }
-
         static UserData Data => UserManager.Instance.userData;
 
         /// <summary>Second run (intro seen), cover page's start button: the main menu. Hero sprites as the scene holds them.</summary>
