@@ -247,7 +247,7 @@ public class GameWinPanel : BasePanel
 
     public void Update()
     {
-        if (Input.GetKeyDown(KeyCode.JoystickButton0))
+        if (Input.GetKeyDown(KeyCode.JoystickButton0) && canvasGroup.blocksRaycasts)
         {
             GetReward();
         }

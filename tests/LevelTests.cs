@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameHost;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace GameTests
+{
+    public class LevelTests : Play
+    {
+        const string Hud = "GamingPanel(Clone)/";
+
+        /// <summary>Boot.Start's reset of statics leaves EventCenter's tables null (reflection cannot re-run a type
+        /// initializer), so every EventCenter call would throw; they are made again here (reported to the lead).</summary>
+        void Run()
+        {
+            Start();
+            foreach (var f in typeof(EventCenter).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (f.GetValue(null) == null) f.SetValue(null, Activator.CreateInstance(f.FieldType));
+        }
+
+        /// <summary>A save past the intro, heroes and level content ready, then into level 0-1 with `team`.</summary>
+        void Enter(Func<GameObject[]>[] waves, int hit, params string[] team)
+        {
+            Run();
+            PlayerPrefs.SetInt("Introduction", 1);
+            Run();
+            foreach (var name in new[] { "ultraman", "chiyan", "xiaoxing" }) Level.Hero(name, hit);
+            Level.Build(waves);
+            Click("startBtn");
+            Wait(1);
+            Level.Enter(team);
+        }
+
+        static Func<GameObject[]> One(float x, bool strikes = false) => () => new[] { Level.Enemy(x, strikes, !strikes) };
+        static GameManager Game => GameManager.Instance;
+        static GameObject Hero => Game.mainHero;
+        static HealthSystem Health(GameObject go) => go.GetComponent<HealthSystem>();
+        static GameObject Foe => GameObject.FindGameObjectWithTag("Enemy");
+
+        static void Hold(KeyCode k, float seconds) { Input.Press(k); Wait(seconds); Input.Release(k); Wait(0.1f); }
+
+        [Fact]
+        public void FirstRunReachesGameStartAndTheMissingHeroPrefabIsALoggedException()
+        {
+            var log = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                Start();
+                Click("startBtn");
+                Wait(20);
+            }
+            finally { Console.SetOut(stdout); }
+            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
+            Assert.False(Game.gameComplete);
+            Assert.Contains("NullReferenceException", log.ToString());
+            Assert.Contains("GameManager.InitHeros", log.ToString());
+            Assert.Contains("Dialogues/speakAsideDetail: ", Screen);
+        }
+
+        [Fact]
+        public void LevelStartsThroughLoadingWithTheTeamAtTheSpawnPointAndItsStats()
+        {
+            Run();
+            PlayerPrefs.SetInt("dragonLevel", 36);
+            PlayerPrefs.SetInt("dragonLimitAddition", 1);
+            PlayerPrefs.SetInt("Introduction", 1);
+            Run();
+            foreach (var name in new[] { "ultraman", "chiyan", "xiaoxing" }) Level.Hero(name);
+            Level.Build(One(5));
+            Click("startBtn");
+            Wait(1);
+            MainPanel.instance.roleChoicedBtns.AddRange(new[] { "chiyan", "ultraman", "xiaoxing" }.Select(n => Level.Child(MainPanel.instance.choiceHeroPanel.gameObject, n).AddComponent<UnityEngine.UI.Button>()));
+            MainPanel.instance.gameStartBtn.gameObject.SetActive(true);
+            Click("gameStartBtn");
+            Wait(3);
+            Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+            Wait(2);
+            Assert.Contains("Loading/loadingText: 100%", Screen);
+            Wait(2);
+            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
+            Assert.Equal(new[] { "chiyan", "ultraman", "xiaoxing" }, Game.heros.Keys.ToArray());
+            Assert.Equal("chiyan", Hero.name);
+            Assert.Equal(new Vector3(-1, 0, 0), Hero.transform.position);
+            var attri = UserManager.Instance.userData.heroes["chiyan"];
+            var hs = Health(Hero);
+            Assert.Equal((int)(attri.Hp * 1.4f) + attri.energyStoneHp, hs.MaxHp);
+            Assert.Equal(hs.MaxHp, hs.CurrentHp);
+            Assert.Equal(attri.Mp, hs.CurrentMp);
+            Assert.Equal(attri.energyGridNum * 50, hs.MaxEnergy);
+            Assert.Contains(Hud + "firstHeroHpCount: 100%", Screen);
+            Assert.Contains(Hud + "heroIcon2/xiaoxing]", Screen);
+            Assert.NotNull(GameObject.Find("MusicPlayer"));
+        }
+
+        [Fact]
+        public void PlayMovesAttacksCastsSkillsWithManaAndCooldownTransformsCallsTheDragonAndSwitchesHeroes()
+        {
+            Enter(new[] { One(-6) }, 10, "ultraman", "chiyan");
+            Assert.Contains(Hud + "firstHeroMpCount: 100%", Screen);
+            Key(KeyCode.Z);
+            Assert.Contains(Hud + "firstHeroMpCount: 70%", Screen);
+            Wait(0.5f);
+            Key(KeyCode.Z);                                    // cooling down: refused
+            Assert.Contains(Hud + "firstHeroMpCount: 70%", Screen);
+            Assert.Contains(Hud + "skill1/Text: 5", Screen);
+            Key(KeyCode.X);
+            Wait(0.5f);
+            Key(KeyCode.C);                                    // 30 mana left, costs 50: refused
+            Assert.Contains(Hud + "firstHeroMpCount: 30%", Screen);
+            Assert.True(GamingPanel.instance.transform.Find("skill3/cdMask").gameObject.activeSelf);
+
+            float x = Hero.transform.position.x;
+            Hold(KeyCode.LeftArrow, 0.6f);
+            Assert.InRange(Hero.transform.position.x, x - 3.5f, x - 2f);
+            Assert.Equal(180, Hero.transform.eulerAngles.y, 1);
+            Key(KeyCode.J);
+            Wait(0.5f);
+            Assert.True(Health(Foe).CurrentHp < Health(Foe).MaxHp);
+            Assert.Contains(Hud + "combo/comboText: 1", Screen);
+            Assert.True(Health(Hero).CurrentEnergy > 0);
+
+            Wait(1);
+            int hp = Health(Hero).MaxHp;
+            Key(KeyCode.P);                                    // transform
+            Assert.True(Hero.GetComponent<HeroControl>().isChangeState);
+            Assert.Equal(4 * hp, Health(Hero).MaxHp);
+            Key(KeyCode.I);                                    // call the dragon
+            Assert.NotNull(GameObject.Find("smallDragonPrefab(Clone)"));
+
+            Wait(2);
+            var chiyan = Game.heros["chiyan"].gameObject;
+            Assert.False(chiyan.activeSelf);
+            Key(KeyCode.Alpha2);
+            Wait(1);
+            Assert.Equal("chiyan", Hero.name);
+            Assert.True(chiyan.activeSelf);
+            Assert.False(Game.heros["ultraman"].gameObject.activeSelf);
+            Wait(13);                                          // the switch cooldown
+            Click("heroIcon0/ultraman");
+            Wait(1);
+            Assert.Equal("ultraman", Hero.name);
+        }
+
+        [Fact]
+        public void TheLastWavesDeathWinsCountsDownGivesStarsExpUnlocksAndRewardsOnce()
+        {
+            Enter(new[] { One(1.8f) }, 1000, "ultraman");
+            Game.bonus[DropGoodsType.RedSpar] = new BonusItem(null, 2);
+            int exp = UserManager.Instance.userData.heroes["ultraman"].currentExp;
+            Key(KeyCode.J);
+            Wait(4);
+            Assert.Contains(Hud + "levelCountDown: ", Screen);
+            Wait(5);
+            Click("skipBtn");                                  // the level's end dialogue
+            Wait(5);
+            Assert.Equal(3, GameObject.FindObjectsOfType<Spine.Unity.SkeletonGraphic>().Count(s => s.name.StartsWith("star")));
+            Assert.Equal(exp + 5, UserManager.Instance.userData.heroes["ultraman"].currentExp);
+            Assert.Equal(1, PlayerPrefs.GetInt("0-2isUnlucked"));
+            Assert.Equal(3, PlayerPrefs.GetInt("0-1getStarCount"));
+            Assert.Contains(": x2", Screen);
+            int red = UserManager.Instance.userData.redBlockCount;
+            Click("getRewardBtn");
+            Assert.Equal(red + 2, UserManager.Instance.userData.redBlockCount);
+            Assert.False(Boot.Click("getRewardBtn"));
+            Key(KeyCode.JoystickButton0);
+            Assert.Equal(red + 2, UserManager.Instance.userData.redBlockCount);
+            Assert.Contains("MainPanel(Clone)/", Screen);
+        }
+
+        [Fact]
+        public void DeathOpensTheFailPanelReviveAtThePlaceOfDeathGivesTwoStarsExitClearsEnemies()
+        {
+            Enter(new[] { One(2, true), One(2, true) }, 1000, "ultraman");
+            Wait(4);
+            Assert.Contains("GameFailPanel(Clone)/swardCount: 100", Screen);
+            Click("rebornBtn");
+            Assert.Equal(-4, Hero.transform.position.x, 0);
+            Assert.Equal(1, Game.aliveHeroCount);
+            while (Foe.transform.position.x - Hero.transform.position.x > 2.5f) { Input.Press(KeyCode.RightArrow); Engine.Step(); }
+            Input.Release(KeyCode.RightArrow);
+            Wait(0.2f);
+            Key(KeyCode.J);
+            Wait(6);
+            Assert.Contains("GameFailPanel(Clone)/", Screen);  // the second wave's enemy struck
+            Click("giveUpBtn");
+            Click("exitBtn");
+            Wait(1);
+            Assert.True(Foe == null);
+            Assert.Contains("MainPanel(Clone)/", Screen);
+        }
+
+        [Fact]
+        public void PauseMenuSetsVolumeRetriesAndExitsToTheMenu()
+        {
+            Enter(new[] { One(5) }, 10, "ultraman");
+            Key(KeyCode.Y);
+            Wait(0.1f);
+            Assert.Equal(0, Time.timeScale);
+            Assert.Contains("GameSettingPanel(Clone)/levelText: 0-1", Screen);
+            GameObject.Find("musicVolume").GetComponent<UnityEngine.UI.Slider>().value = 0.25f;
+            Assert.Equal(0.25f, GlobalAudioPlayer.audioPlayer.musicSource.volume);
+            Click("continueBtn1");
+            Assert.Equal(1, Time.timeScale);
+            Key(KeyCode.Y);
+            Click("giveUpBtn");
+            Click("tryAgainBtn");
+            Wait(1);
+            Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+            Wait(8);
+            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Hero);
+            Key(KeyCode.Y);
+            Click("giveUpBtn");
+            Click("exitBtn");
+            Wait(1);
+            Assert.True(Foe == null);
+            Assert.True(Hero == null);
+            Assert.Contains("MainPanel(Clone)/", Screen);
+        }
+    }
+}
