@@ -485,7 +485,7 @@ public class SkillManager : MonoBehaviour {
                 //龙炎增加暴击概率
                 float dragonAddCritPro = UserManager.Instance.userData.fieryDragon.dragonAddCritPro;
                 //英雄暴击点
-                if (Random.Range(0.0f, 1.0f) <= perCritBeforeFonfig * dragonAddCritPro * (1 + heroCombat.critAddtion))
+                if (Random.Range(0.0f, 1.0f) <= perCritBeforeFonfig * (dragonAddCritPro > 0 ? dragonAddCritPro : 1) * (1 + heroCombat.critAddtion))
                 {
                     //配置暴击伤害倍率
                     float perCritDamageBeforeConfig =(float) UserManager.Instance.userData.heroes[firstHeroName].critDamageMul;

@@ -123,7 +123,7 @@ namespace GameTests
             Wait(0.5f);
             Assert.True(Health(Foe).CurrentHp < Health(Foe).MaxHp);
             Assert.Contains(Hud + "combo/comboText: 1", Screen);
-            Assert.True(Health(Hero).CurrentEnergy > 0);
+            Assert.True(GamingPanel.instance.energys[0].value > 0);
 
             Wait(1);
             int hp = Health(Hero).MaxHp;
@@ -173,26 +173,109 @@ namespace GameTests
             Assert.Contains("MainPanel(Clone)/", Screen);
         }
 
+        /// <summary>Until the fail panel shows: the next foe strikes; then the revive button.</summary>
+        static void DieAndRevive()
+        {
+            for (int i = 0; i < 300 && !Screen.Contains("/rebornBtn]"); i++) Engine.Step();
+            Wait(0.5f);
+            Click("rebornBtn");
+        }
+
+        /// <summary>Walks up to the foe in front and strikes it once.</summary>
+        static void Strike()
+        {
+            for (int i = 0; i < 100 && Foe.transform.position.x - Hero.transform.position.x > 2.5f; i++) { Input.Press(KeyCode.RightArrow); Engine.Step(); }
+            Input.Release(KeyCode.RightArrow);
+            Wait(0.2f);
+            Key(KeyCode.J);
+            Wait(3);
+        }
+
         [Fact]
-        public void DeathOpensTheFailPanelReviveAtThePlaceOfDeathGivesTwoStarsExitClearsEnemies()
+        public void DeathOpensTheFailPanelRetryReloadsReviveIsAtThePlaceOfDeathExitClearsEnemies()
         {
             Enter(new[] { One(2, true), One(2, true) }, 1000, "ultraman");
             Wait(4);
             Assert.Contains("GameFailPanel(Clone)/swardCount: 100", Screen);
+            Click("tryAgainBtn");
+            Wait(9);
+            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
+            Assert.Contains("GameFailPanel(Clone)/swardCount: 100", Screen);   // struck again in the new run
             Click("rebornBtn");
             Assert.Equal(-4, Hero.transform.position.x, 0);
             Assert.Equal(1, Game.aliveHeroCount);
-            while (Foe.transform.position.x - Hero.transform.position.x > 2.5f) { Input.Press(KeyCode.RightArrow); Engine.Step(); }
-            Input.Release(KeyCode.RightArrow);
-            Wait(0.2f);
-            Key(KeyCode.J);
-            Wait(6);
-            Assert.Contains("GameFailPanel(Clone)/", Screen);  // the second wave's enemy struck
+            Assert.DoesNotContain("GameFailPanel(Clone)/", Screen);
+            Strike();
+            Wait(3);
+            Assert.Contains("GameFailPanel(Clone)/", Screen);                 // the second wave's foe struck
             Click("giveUpBtn");
             Click("exitBtn");
             Wait(1);
             Assert.True(Foe == null);
             Assert.Contains("MainPanel(Clone)/", Screen);
+        }
+
+        [Theory]
+        [InlineData(1, 2)]
+        [InlineData(3, 1)]
+        public void RevivesCountToStars(int revives, int stars)
+        {
+            var waves = Enumerable.Repeat(One(2, true), revives).Append(One(2)).ToArray();
+            Enter(waves, 1000, "ultraman");
+            for (int i = 0; i < revives; i++) { DieAndRevive(); Strike(); }
+            Strike();
+            Wait(10);
+            Assert.Equal(stars, PlayerPrefs.GetInt("0-1getStarCount"));
+        }
+
+        [Theory]
+        [InlineData(1, 10)]
+        [InlineData(2, 9)]
+        [InlineData(3, 8)]
+        public void ExpIsSharedAmongTheTeam(int heroes, int each)
+        {
+            var team = new[] { "ultraman", "chiyan", "xiaoxing" }.Take(heroes).ToArray();
+            Enter(new Func<GameObject[]>[] { () => { var e = Level.Enemy(1.8f); e.GetComponent<EnemyControl>().enemyAttri.enemyType = EnemyType.Elite; return new[] { e }; } }, 1000, team);
+            var before = team.Select(n => UserManager.Instance.userData.heroes[n].currentExp).ToArray();
+            Key(KeyCode.J);
+            Wait(10);
+            Assert.Equal(before.Select(e => e + each), team.Select(n => UserManager.Instance.userData.heroes[n].currentExp));
+        }
+
+        [Fact]
+        public void DamageIsCutByDefenceAndCritsMultiplyIt()
+        {
+            Run();
+            PlayerPrefs.SetInt("Introduction", 1);
+            PlayerPrefs.SetInt("ultramanheroLevel", 60);
+            Run();
+            Level.Hero("ultraman", 1000);
+            Level.Build(() =>
+            {
+                var e = Level.Enemy(1.8f, true, false);
+                e.GetComponent<EnemyCombat>().skillInfos[0].damage = 300;
+                e.GetComponent<EnemyControl>().extraHp = 100000;
+                return new[] { e };
+            });
+            Click("startBtn");
+            Wait(1);
+            Level.Enter("ultraman");
+            var a = UserManager.Instance.userData.heroes["ultraman"];
+            float low = 1.5f * a.minDefence / (a.maxDefence + 4 * 60 + 2500), high = 1.5f * a.minDefence / (a.minDefence + 4 * 60 + 2500);
+            Assert.InRange(Health(Hero).MaxHp - Health(Hero).CurrentHp, (int)(310 * (1 - high)), (int)(310 * (1 - low)));
+            Assert.True(high > 0.05f);
+
+            var combat = Hero.GetComponent<HeroCombat>();
+            int Hit(float crit)
+            {
+                combat.critAddtion = crit;
+                int hp = Health(Foe).CurrentHp;
+                Key(KeyCode.J);
+                Wait(1);
+                return hp - Health(Foe).CurrentHp;
+            }
+            int plain = Hit(-1), crit = Hit(100);
+            Assert.InRange(crit, 1.4 * plain, 1.6 * plain);
         }
 
         [Fact]
