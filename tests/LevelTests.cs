@@ -13,21 +13,12 @@ namespace GameTests
     {
         const string Hud = "GamingPanel(Clone)/";
 
-        /// <summary>Boot.Start's reset of statics leaves EventCenter's tables null (reflection cannot re-run a type
-        /// initializer), so every EventCenter call would throw; they are made again here (reported to the lead).</summary>
-        void Run()
-        {
-            Start();
-            foreach (var f in typeof(EventCenter).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (f.GetValue(null) == null) f.SetValue(null, Activator.CreateInstance(f.FieldType));
-        }
-
         /// <summary>A save past the intro, heroes and level content ready, then into level 0-1 with `team`.</summary>
         void Enter(Func<GameObject[]>[] waves, int hit, params string[] team)
         {
-            Run();
+            Start();
             PlayerPrefs.SetInt("Introduction", 1);
-            Run();
+            Start();
             foreach (var name in new[] { "ultraman", "chiyan", "xiaoxing" }) Level.Hero(name, hit);
             Level.Build(waves);
             Click("startBtn");
@@ -66,11 +57,11 @@ namespace GameTests
         [Fact]
         public void LevelStartsThroughLoadingWithTheTeamAtTheSpawnPointAndItsStats()
         {
-            Run();
+            Start();
             PlayerPrefs.SetInt("dragonLevel", 36);
             PlayerPrefs.SetInt("dragonLimitAddition", 1);
             PlayerPrefs.SetInt("Introduction", 1);
-            Run();
+            Start();
             foreach (var name in new[] { "ultraman", "chiyan", "xiaoxing" }) Level.Hero(name);
             Level.Build(One(5));
             Click("startBtn");
@@ -245,10 +236,10 @@ namespace GameTests
         [Fact]
         public void DamageIsCutByDefenceAndCritsMultiplyIt()
         {
-            Run();
+            Start();
             PlayerPrefs.SetInt("Introduction", 1);
             PlayerPrefs.SetInt("ultramanheroLevel", 60);
-            Run();
+            Start();
             Level.Hero("ultraman", 1000);
             Level.Build(() =>
             {
