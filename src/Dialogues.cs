@@ -196,16 +196,16 @@ public class Dialogues : MonoBehaviour
         {
             onDialogueEnd();
         }
-        if (callback != null)
-        {
-            callback();
-        }
         ClearRole();
         if (GamingPanel.instance != null)
         {
             GamingPanel.instance.gameObject.SetActive(true);
         }
         bg.SetActive(false);
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     void ClearRole()

@@ -69,6 +69,11 @@ public class EnemyWaveSystem : MonoSingleton<EnemyWaveSystem>
                 enemy.SetActive(true);
             }
         }
+        //第二波敌人出现后提示技能键
+        if (index == 1)
+        {
+            EventCenter.Broadcast(EventsType.ShowGuide3_1);
+        }
         CheckWave();
     }
 

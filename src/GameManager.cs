@@ -424,15 +424,34 @@ public class GameManager : MonoSingleton<GameManager>
         if (CheckIndex())
             return;
 
+        EventCenter.Broadcast(EventsType.ShowBossAni);
+        EventCenter.Broadcast(EventsType.ShowOtherHeros);
+
         if (UserManager.Instance.userData.chapters[choicedChapterIndex].levels[choicedLevelIndex - 1].startComplete == false)
         {
 
             Dialogues.instance.ShowDialogue(choicedChapterIndex + "_" + choicedLevelIndex + ".st", () =>
             {
                 UserManager.Instance.userData.chapters[choicedChapterIndex].levels[choicedLevelIndex - 1].startComplete = true;
+                StartDialogueOver();
                 return;
             });
         }
+        else
+        {
+            StartDialogueOver();
+        }
+    }
+
+    /// <summary>
+    /// 开场剧情结束（或已看过），广播各关卡开场后的剧情事件
+    /// </summary>
+    private void StartDialogueOver()
+    {
+        EventCenter.Broadcast(EventsType.ShowEnemys);
+        EventCenter.Broadcast(EventsType.TakeOnBossAi);
+        EventCenter.Broadcast(EventsType.HideOtherHeros);
+        EventCenter.Broadcast(EventsType.ResumeCamera);
     }
 
     private bool CheckIndex() { return (choicedChapterIndex >= UserManager.Instance.userData.chapters.Length || choicedLevelIndex - 1 >= UserManager.Instance.userData.chapters[choicedChapterIndex].levels.Length); }

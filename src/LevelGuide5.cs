@@ -135,6 +135,6 @@ public class LevelGuide5 : MonoBehaviour
         GlobalAudioPlayer.PlayMusic("Chapter1BGM");
         UserManager.Instance.userData.chapters[0].isCompleted = true;
         Dialogues.instance.ShowDialogue("0_prologue.end");
-        UserManager.Instance.userData.chapters[GameManager.Instance.choicedChapterIndex].levels[GameManager.Instance.choicedLevelIndex - 1].guideComplete = true;
+        UserManager.Instance.userData.chapters[0].levels[GameManager.Instance.choicedLevelIndex - 1].guideComplete = true;
     }
 }

@@ -162,6 +162,8 @@ namespace UnityEngine
         /// <summary>The folder that holds what Resources.Load reads (the build copies src/Resources there).</summary>
         public static string Root => Path.Combine(Application.dataPath, "Resources");
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        // A new run of the game loads its assets afresh: what one run changed on a loaded asset is gone.
+        static Resources() { Engine.ResetHooks += () => assets.Clear(); }
 
         static string FileOf(string path)
         {
