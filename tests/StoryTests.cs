@@ -89,7 +89,7 @@ namespace GameTests
             Wait(1);
         }
 
-        static Level LevelData(int c, int l) => UserManager.Instance.userData.chapters[c].levels[l - 1];
+        static global::Level LevelData(int c, int l) => UserManager.Instance.userData.chapters[c].levels[l - 1];
         static bool Active(string path) => GamingPanel.instance.transform.Find(path).gameObject.activeSelf;
 
         [Fact]
