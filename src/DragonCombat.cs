@@ -129,11 +129,12 @@ public class DragonCombat : MonoBehaviour
                 transform.DOMoveX(isLeft ? transform.position.x + 6 : transform.position.x - 6, 2).OnComplete(() =>
                 {
                     GameObject[] targets = GameObject.FindGameObjectsWithTag("Enemy");
+                    float distance = float.MaxValue;
                     for (int i = 0; i < targets.Length; i++)
                     {
-                        float distance = Vector2.Distance(transform.position, targets[0].transform.position);
                         if (Vector2.Distance(transform.position, targets[i].transform.position) <= distance)
                         {
+                            distance = Vector2.Distance(transform.position, targets[i].transform.position);
                             LookAtTarget(targets[i].transform);
                         }
                     }
