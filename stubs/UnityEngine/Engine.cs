@@ -42,7 +42,7 @@ namespace UnityEngine
             foreach (var go in objects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); destroys.Clear(); routines.Clear(); invokes.Clear();
             pendingLoad = null; ResetHooks?.Invoke();
-            Time.Reset(); Input.EndFrame(); PlayerPrefs.Load(); SceneManagement.SceneManager.ResetState(); Application.quitRequested = false;
+            Time.Reset(); Input.EndFrame(); PlayerPrefs.Load(); SceneManagement.SceneManager.ResetState(); Application.quitRequested = false; Random.InitState(12345);
         }
         /// <summary>Stand-in parts that hold state of their own clear it here on Reset.</summary>
         public static event Action ResetHooks;
