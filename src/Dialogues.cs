@@ -79,6 +79,17 @@ public class Dialogues : MonoBehaviour
         if (Resources.Load("Dialogues/" + fileName) == null)
         {
             print("该关卡剧情无对话文件[ " + fileName + " ]");
+            //正在显示的对话保持显示，只执行回调
+            if (bg.activeSelf && dialogues_list != null)
+            {
+                System.Action action = callback;
+                callback = null;
+                if (action != null)
+                {
+                    action();
+                }
+                return;
+            }
             OnClosePanel();
             return;
         }

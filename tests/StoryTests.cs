@@ -1,6 +1,9 @@
 // Job 18: story dialogues, intro and chapter titles, level tutorials and guides.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using AI.FSM;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -204,6 +207,165 @@ namespace GameTests
             Assert.False(click.whiteScreen.gameObject.activeSelf);
             Assert.Contains("一道强光闪过", Screen);
             Assert.True(LevelData(0, 4).guideComplete);
+        }
+
+        [Fact]
+        public void Level0_2IteWalksOffEnemiesComeAndTheWinPlaysItsStory()
+        {
+            LevelGuide2 guide = null;
+            MenuThenLevel(0, 2, level =>
+            {
+                guide = level.AddComponent<LevelGuide2>();
+                guide.yite.SetActive(false);
+                guide.enemys = new[] { Child(level, "enemy") };
+                guide.enemys[0].SetActive(false);
+            });
+            Assert.True(guide.enemys[0].activeSelf);   // shown when the (absent) start dialogue is over
+            Wait(3);
+            Assert.True(guide.yite == null);           // Ite walked off and is gone
+            WinAndCollect();
+            Assert.Contains("更多的怪兽出现了", Screen); // movie 2 (off), then 0_2.dialog2
+            Assert.True(LevelData(0, 2).guideComplete);
+        }
+
+        /// <summary>Level 0-3 from the shared level builder: the hero, one wave holding the boss Ite with its AI
+        /// and collider off as the scene holds it, LevelGuide3 on the level; the animations the boss starts.</summary>
+        GameObject BossLevel(bool strikes, List<string> anims)
+        {
+            Start();
+            PlayerPrefs.SetInt("Introduction", 1);
+            Start();
+            Level.Hero("ultraman", 100000);
+            GameObject boss = null;
+            Level.Build(() => new[] { boss = Level.Enemy(2, strikes, !strikes) });
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (!scene.name.StartsWith("Level")) return;
+                boss.GetComponent<Collider2D>().enabled = false;
+                boss.GetComponent<FSMBase>().enabled = false;
+                boss.GetComponentInChildren<SkeletonAnimation>(true).state.Start += e => anims.Add(e.Animation.Name);
+                GameObject.Find(scene.name).AddComponent<LevelGuide3>().yite = boss;
+            };
+            Click("startBtn");
+            Wait(1);
+            GameManager.Instance.choicedLevelIndex = 3;
+            LevelData(0, 3).isUnlucked = true;
+            var chosen = Child(MainPanel.instance.choiceHeroPanel.gameObject, "ultraman");   // the menu's chosen-hero card
+            Child(chosen, "guangzhu");
+            Child(chosen, "heroAni").AddComponent<SkeletonGraphic>();
+            Child(chosen, "choice_id").AddComponent<Text>();
+            MainPanel.instance.roleChoicedBtns.Add(chosen.AddComponent<Button>());
+            Level.Enter();
+            return boss;
+        }
+
+        [Fact]
+        public void BossLevelStoryKillByTheHerosDeathChangesTheHeroesAndStartsTheArmourGuide()
+        {
+            var anims = new List<string>();
+            var boss = BossLevel(true, anims);
+            Assert.Equal("stand3", anims[0]);
+            Assert.True(boss.GetComponent<Collider2D>().enabled);
+            Wait(4);
+            Assert.Contains("该关卡为剧情杀！", Screen);
+            Wait(8);
+            Assert.DoesNotContain("GameFailPanel", Screen);
+            Click("getRewardBtn");
+            Wait(1);
+            Assert.Contains("奥特曼及火龙技能已锁定！", Screen);
+            Assert.Empty(MainPanel.instance.roleChoicedBtns);
+            var heroes = UserManager.Instance.userData.heroes;
+            Assert.True(heroes["chiyan"].isUnlucked && heroes["weilan"].isUnlucked && heroes["meiqi"].isUnlucked);
+            Assert.False(heroes["ultraman"].isUnlucked);
+            Assert.False(UserManager.Instance.userData.hasFieryDragon);
+            Assert.True(UserManager.Instance.userData.hasArmor);
+            Assert.True(LevelData(0, 3).guideComplete);
+            Assert.Equal(1, PlayerPrefs.GetInt("Guide2"));
+        }
+
+        [Fact]
+        public void BossKilledEndsTheLevelThroughTheStory()
+        {
+            BossLevel(false, new List<string>());
+            Key(KeyCode.J);
+            Wait(1);
+            Assert.Contains("该关卡为剧情杀！", Screen);
+            Wait(9);
+            Assert.Contains("getRewardBtn", Screen);
+        }
+
+        [Fact]
+        public void Level1_1CameraTurnsFromTheIntroToTheHero()
+        {
+            CameraFollow follow = null;
+            MenuThenLevel(1, 1, level =>
+            {
+                level.AddComponent<LevelGuide6>();
+                follow = Camera.main.GetComponent<CameraFollow>();
+                follow.LeftClampX = -50; follow.RightClampX = 50;
+                var intro = Child(level, "intro");
+                intro.transform.position = new Vector3(20, 0, 0);
+                Action aim = null;            // the level's intro holds the started camera on itself
+                aim = () => { Engine.FrameHooks -= aim; follow.SetOthersAsTarget(intro); };
+                Engine.FrameHooks += aim;
+            });
+            Wait(2);
+            Assert.Equal(GameManager.Instance.mainHero, follow.followTarget);
+            Assert.InRange(follow.transform.position.x, GameManager.Instance.mainHero.transform.position.x - 2, GameManager.Instance.mainHero.transform.position.x + 2);
+        }
+
+        [Fact]
+        public void Level1_4WinShowsXiaoxingsDialogue()
+        {
+            MenuThenLevel(1, 4, level =>
+            {
+                var xiaoxing = Child(MainPanel.instance.choiceHeroPanel.gameObject, "xiaoxing");
+                Child(xiaoxing, "suo");                                  // its lock mark
+                MainPanel.instance.roleBtns = new[] { xiaoxing.AddComponent<Button>() };
+                level.AddComponent<LevelGuide9>();
+            });
+            WinAndCollect();
+            Wait(1);
+            Assert.Contains("新的伙伴小星加入了队伍", Screen);
+        }
+
+        [Fact]
+        public void Chapter2EndByGamepadThenChapter3TitleThenItsDialogue()
+        {
+            MenuThenLevel(2, 5, level => level.AddComponent<LevelGuide15>());
+            Dialogues.instance.bg.AddComponent<DialoguesNextPlane>();   // the dialogue's plane takes the pad's A
+            WinAndCollect();
+            Wait(1);
+            Assert.Contains("第二章的战斗结束了", Screen);
+            Key(KeyCode.JoystickButton0);                                   // the whole line at once
+            Wait(0.2f);
+            Key(KeyCode.JoystickButton0);
+            Wait(3);
+            Assert.Contains("大家辛苦了", Screen);
+            Assert.False(UserManager.Instance.userData.chapters[2].isCompleted);
+            Key(KeyCode.JoystickButton0);
+            Wait(0.2f);
+            Key(KeyCode.JoystickButton0);
+            Assert.True(UserManager.Instance.userData.chapters[2].isCompleted);
+            Wait(2);
+            Assert.Contains("introduction: 第三章", Screen);
+            Wait(8);
+            Assert.Contains("更强大的敌人即将到来", Screen);
+        }
+
+        [Fact]
+        public void TouchOnTheInterfaceLeavesAHitEffectForASecond()
+        {
+            Start();
+            Input.Tap(new Vector2(100, 100));
+            Wait(0.1f);
+            Assert.True(GameObject.Find("hitEffectPrefab(Clone)") == null);   // not over the interface
+            Input.Tap(new Vector2(100, 100));
+            Click("startBtn");
+            var effect = GameObject.Find("hitEffectPrefab(Clone)");
+            Assert.Equal(-5, effect.transform.position.z);
+            Wait(1.1f);
+            Assert.True(effect == null);
         }
     }
 }

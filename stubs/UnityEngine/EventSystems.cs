@@ -43,7 +43,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Whether that pointer (touch fingerId) is over a UI element: true in the frame a UI element
         /// was clicked with it (clicks between frames count for the next frame's Update).</summary>
         public bool IsPointerOverGameObject(int pointerId) =>
-            pointerId == uiClickPointer && Time.frameCount - uiClickFrame <= 1;
+            pointerId == uiClickPointer && uiClickFrame >= Time.frameCount - 1;
 
         /// <summary>A UI element was clicked with that pointer now.</summary>
         internal static void PointerClickedUI(int pointerId)
