@@ -415,8 +415,8 @@ public class UpdateEquipPanel : BasePanel
         energyStoneHp.maxValue = (float)(UserManager.Instance.userData.heroes[name].energyStoneHp) / UserManager.Instance.userData.heroes[name].energyStoneLevel * 100;
         energyStoneHp.value = (float)(UserManager.Instance.userData.heroes[name].energyStoneHp);
 
-        energyStoneExp.value = (float)(UserManager.Instance.userData.heroes[name].energyStoneExp);
         energyStoneExp.maxValue = UserManager.Instance.userData.heroes[name].energyUpNeedExp;
+        energyStoneExp.value = (float)(UserManager.Instance.userData.heroes[name].energyStoneExp);
 
         energyStoneExpCount.text = Math.Floor(energyStoneExp.value / energyStoneExp.maxValue * 100) + "%";
 

@@ -377,8 +377,8 @@ public class UpdateRolePanel : BasePanel
                     TipManager.Instance.ShowTip(UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].heroSkillInfos[index].SkillAllDetail, null, TextAnchor.MiddleLeft);
                 });
             }
-            currentExp.value = (float)UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].currentExp;
             currentExp.maxValue = (float)UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].upgradeNeedExp;
+            currentExp.value = (float)UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].currentExp;
             UpdateHeroAttri();
         }
 
