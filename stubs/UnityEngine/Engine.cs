@@ -252,7 +252,6 @@ namespace UnityEngine
             map[src.transform] = go.transform;
             var st = src.transform; var dt = go.transform;
             dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;
-            if (st is RectTransform sr && dt is RectTransform dr) { dr.sizeDelta = sr.sizeDelta; dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot; }
             foreach (var c in src.components)
             {
                 if (c is Transform || c.destroyed) continue;
@@ -474,7 +473,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) =>
             invokes.Add(new Invocation { owner = mb, name = name, due = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.owner == mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.owner == mb && (name == null || i.name == name));
 
         static void RunInvokes()
         {

@@ -44,7 +44,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             if (IsNull(target)) return;
@@ -89,7 +88,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public SceneManagement.Scene scene => new SceneManagement.Scene(SceneManagement.SceneManager.activeName);
 
         public void SetActive(bool value)
@@ -141,19 +139,6 @@ namespace UnityEngine
                 foreach (var c in t.gameObject.components) if (!c.destroyed && c is T r) return r;
             return default;
         }
-        public T[] GetComponentsInParent<T>() 
-        {
-            var result = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-                foreach (var c in t.gameObject.components) if (!c.destroyed && c is T r) result.Add(r);
-            return result.ToArray();
-        }
-
-        public void SendMessage(string method) => SendMessage(method, null);
-        public void SendMessage(string method, object value)
-        {
-            foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) Engine.Call(mb, method, value == null ? null : new[] { value });
-        }
 
         public static GameObject Find(string name)
         {
@@ -169,7 +154,6 @@ namespace UnityEngine
             }
             return Engine.AllLive().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.AllLive().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllLive().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
@@ -191,9 +175,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
-        public void SendMessage(string method) => go.SendMessage(method);
-        public void SendMessage(string method, object value) => go.SendMessage(method, value);
     }
 
     public partial class Behaviour : Component
@@ -215,16 +196,9 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var r = Engine.Call(this, methodName, value == null ? null : new[] { value }) as IEnumerator;
-            return r == null ? null : StartCoroutine(r);
-        }
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine, null, null);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, null, routine, null);
         public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, null, null, methodName);
@@ -234,16 +208,12 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
     }
 
     public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T));
     }
-
-    public enum Space { World, Self }
 
     public partial class Transform : Component, IEnumerable
     {
@@ -263,10 +233,6 @@ namespace UnityEngine
             return children[index];
         }
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int i) { if (parentT == null) return; parentT.children.Remove(this); parentT.children.Insert(Math.Clamp(i, 0, parentT.children.Count), this); }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -288,7 +254,6 @@ namespace UnityEngine
             bool now = go.activeInHierarchy;
             if (go.live && was != now) Engine.HierarchyActiveChanged(go, now);
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
         public Transform Find(string path)
         {
@@ -303,12 +268,10 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parentT == null ? localPos : parentT.TransformPoint(localPos);
@@ -320,10 +283,9 @@ namespace UnityEngine
             set => localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
         public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -332,20 +294,11 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? rotation * t : t;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler) => localRot = localRot * Quaternion.Euler(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void LookAt(Vector3 target) { }
     }
 
     public partial class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static float fixedDeltaTime { get; set; } = 1f / 30f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -63,13 +62,8 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); touches.Clear(); }
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKey(KeyCode k) => held.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
-        public static bool GetMouseButtonDown(int b) => false;
-        public static bool GetMouseButton(int b) => false;
-        public static float GetAxis(string axis) => 0f;
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int i) => touches[i];
-        public static Vector3 mousePosition => Vector3.zero;
     }
 
     public static class PlayerPrefs
@@ -100,7 +94,6 @@ namespace UnityEngine
         }
         static void Set(string key, object v) { V[key] = v; Save(); }
         public static bool HasKey(string key) => V.ContainsKey(key);
-        public static void DeleteKey(string key) { V.Remove(key); Save(); }
         public static void DeleteAll() { V.Clear(); Save(); }
         public static void SetInt(string key, int v) => Set(key, v);
         public static void SetFloat(string key, float v) => Set(key, v);
@@ -127,16 +120,10 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static string version => "1.0";
-        public static string identifier => "com.standin.game";
-        public static int targetFrameRate { get; set; }
-        public static bool isPlaying => true;
         /// <summary>Set when a script asked the game to quit; the host stops.</summary>
         public static bool quitRequested;
         public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public enum SleepTimeout { NeverSleep = -1, SystemSetting = -2 }
@@ -147,7 +134,6 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
     public static class Handheld { public static void Vibrate() { } }
-    public static class SystemInfo { public static string deviceUniqueIdentifier => "standin-device"; public static string deviceModel => "standin"; }
 
     public partial class TextAsset : Object
     {
@@ -184,7 +170,6 @@ namespace UnityEngine
             if (result != null) assets[path + "|" + type.Name] = result;
             return result;
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class Debug
@@ -194,17 +179,13 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color color) { }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -226,12 +207,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -240,14 +215,12 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => prog;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     /// <summary>WWW over local files: a plain path, file:// and Android's jar:file://...!/assets/ (read from
     /// StreamingAssets). It completes at once.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        public string url { get; }
         public byte[] bytes { get; } = new byte[0];
         public string error { get; }
         public bool isDone => true;
@@ -255,7 +228,6 @@ namespace UnityEngine
         public override bool keepWaiting => false;
         public WWW(string url)
         {
-            this.url = url;
             string path = url;
             int bang = path.IndexOf("!/assets/", StringComparison.Ordinal);
             if (path.StartsWith("jar:") && bang >= 0) path = Path.Combine(Application.streamingAssetsPath, path.Substring(bang + "!/assets/".Length));
@@ -303,8 +275,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -312,11 +282,6 @@ namespace UnityEngine
         public RequireComponent(Type type) { this.type = type; }
         public RequireComponent(Type a, Type b) { type = a; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -327,8 +292,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; }
         public Scene(string name) { this.name = name; }
-        public bool IsValid() => name != null;
-        public int buildIndex => 0;
     }
 
     public static class SceneManager
@@ -341,7 +304,6 @@ namespace UnityEngine.SceneManagement
         /// placeholder root named after it, carrying the project's MonoBehaviour of that name when there is one.</summary>
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.pendingLoad = () => Activate(sceneName, mode);
-        public static void LoadScene(int index) => LoadScene("Scene" + index);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
