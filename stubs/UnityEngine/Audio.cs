@@ -9,18 +9,7 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
-        /// <summary>A silent clip of that many samples at that frequency (length = samples / frequency seconds).</summary>
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip
-            {
-                name = name, samples = lengthSamples, channels = channels, frequency = frequency,
-                length = frequency > 0 ? (float)lengthSamples / frequency : 0f,
-            };
+        public float length { get; internal set; }
     }
 
     /// <summary>A silent audio source. Play starts its clip (none: nothing plays); it plays until Stop, until

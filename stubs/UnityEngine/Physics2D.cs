@@ -153,13 +153,6 @@ namespace UnityEngine
 
         /// <summary>The layer's number, or -1 for an unknown name.</summary>
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     /// <summary>Queries over the enabled colliders of active objects (triggers included, as Unity does by

@@ -111,11 +111,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
         }
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return Color.clear;
-            return pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
-        }
         public void Apply() { }
     }
 }

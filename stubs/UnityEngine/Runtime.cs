@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 1f / 30f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float step)
@@ -25,7 +24,6 @@ namespace UnityEngine
             unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
-            fixedDeltaTime = step;
             frameCount++;
         }
         internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
