@@ -35,26 +35,6 @@ namespace GameTests
         static void Hold(KeyCode k, float seconds) { Input.Press(k); Wait(seconds); Input.Release(k); Wait(0.1f); }
 
         [Fact]
-        public void FirstRunReachesGameStartAndTheMissingHeroPrefabIsALoggedException()
-        {
-            var log = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(log);
-            try
-            {
-                Start();
-                Click("startBtn");
-                Wait(20);
-            }
-            finally { Console.SetOut(stdout); }
-            Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
-            Assert.False(Game.gameComplete);
-            Assert.Contains("NullReferenceException", log.ToString());
-            Assert.Contains("GameManager.InitHeros", log.ToString());
-            Assert.Contains("Dialogues/speakAsideDetail: ", Screen);
-        }
-
-        [Fact]
         public void LevelStartsThroughLoadingWithTheTeamAtTheSpawnPointAndItsStats()
         {
             Start();

@@ -18,6 +18,9 @@ namespace GameTests
             Assert.Equal("Loading", SceneManager.GetActiveScene().name);
             Wait(10);
             Assert.Equal("Level0_1", SceneManager.GetActiveScene().name);
+            // GameStart ran; the hero prefab is the scene's, so only the start dialogue shows
+            Assert.False(GameManager.Instance.gameComplete);
+            Assert.Contains("Dialogues/speakAsideDetail: ", Screen);
         }
     }
 }
