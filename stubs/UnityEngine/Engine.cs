@@ -387,7 +387,7 @@ namespace UnityEngine
         public static object Call(MonoBehaviour mb, string name, object[] args = null)
         {
             var m = Find(mb.GetType(), name, args?.Length ?? 0);
-            if (m == null && args != null && args.Length == 1) m = Find(mb.GetType(), name, 0) is MethodInfo m0 ? m0 : null;
+            if (m == null && args != null && args.Length == 1) m = Find(mb.GetType(), name, 0);
             if (m == null) return null;
             try
             {
