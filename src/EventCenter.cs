@@ -46,10 +46,12 @@ public static class EventCenter
     {
         if (labelTable.TryGetValue(label, out Action callBack)) callBack();
     }
+    /// <summary>
+    /// 离开关卡时移除按事件类型注册的监听；任务、提示的标签监听整局有效，保留
+    /// </summary>
     public static void RemoveAllListener()
     {
         eventTable.Clear();
-        labelTable.Clear();
     }
 }
 

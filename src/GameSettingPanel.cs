@@ -85,11 +85,13 @@ public class GameSettingPanel : BasePanel
     private void SetMusicVolume(float value)
     {
         GlobalAudioPlayer.audioPlayer.SetMusicVolume(value);
+        PlayerPrefs.SetFloat("SetMusicVolume", value);
     }
 
     private void SetSfxVolume(float value)
     {
         GlobalAudioPlayer.audioPlayer.SetSfxVolume(value);
+        PlayerPrefs.SetFloat("SetSfxVolume", value);
     }
 
     public override void OnEnter()

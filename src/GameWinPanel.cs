@@ -134,6 +134,7 @@ public class GameWinPanel : BasePanel
     {
         UIManager.Instance.PushPanel(UIPanelType.MainMenu);
         MainPanel.instance.UpdateMessageIcon(true);
+        MonoSingleton<TipManager>.Instance.ShowAdsTip();
     }
 
     public override void OnEnter()

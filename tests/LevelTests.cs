@@ -261,6 +261,8 @@ namespace GameTests
             Click("continueBtn1");
             Assert.Equal(1, Time.timeScale);
             Key(KeyCode.Y);
+            Assert.Equal(0.25f, GameObject.Find("musicVolume").GetComponent<UnityEngine.UI.Slider>().value);
+            Assert.Equal(0.25f, GlobalAudioPlayer.audioPlayer.musicSource.volume);
             Click("giveUpBtn");
             Click("tryAgainBtn");
             Wait(1);

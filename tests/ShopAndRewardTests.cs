@@ -136,10 +136,16 @@ namespace GameTests
             Wait(0.5f);
             Assert.Equal("击败1个首领(0/1)", ItemText(1, "MissionDetail"));
             Assert.False(Receive(1).interactable);
+            Click("MissionPanel(Clone)/returnBtn");
+            Level.Hero("ultraman");
+            Level.Build(() => new[] { Level.Enemy(5) });
+            Level.Enter("ultraman");
+            Key(KeyCode.Y);                             // the level is left by the pause menu
+            Click("giveUpBtn");
+            Click("exitBtn");
+            Wait(1);
             EventCenter.Broadcast("KillBoss");         // as a boss's death does
             EventCenter.Broadcast("KillEnemies");
-            Click("MissionPanel(Clone)/returnBtn");
-            Wait(0.5f);
             Click("taskBtn");
             Wait(0.5f);
             Assert.Equal("击败1个首领(1/1)", ItemText(1, "MissionDetail"));
@@ -154,6 +160,9 @@ namespace GameTests
             Wait(0.5f);
             Assert.Equal("该任务奖励已领取过，请明日再来！", Tip);
             Assert.Equal(120, Data.userDiamondsCount);
+            int coins = Data.userCoinCount;
+            EventCenter.Broadcast("forCoinsByTip");    // as a confirmed tip offer does
+            Assert.Equal(coins + 5000, Data.userCoinCount);
         }
 
         [Fact]
@@ -312,24 +321,32 @@ namespace GameTests
             Assert.Contains("userDiamondsCount: 200", Screen);
             Assert.Contains("userPowerValue: 16", Screen);
 
-            var seen = new System.Collections.Generic.HashSet<string>();
-            for (int k = 0; k < 300 && seen.Count < 4; k++)
+            // Back in the menu from a won level, one time in four a tip offers a video's reward: the level is won again until one shows.
+            Data.userPower = 60;
+            Level.Hero("ultraman", 1000);
+            Level.Build(() => new[] { Level.Enemy(1.8f) });
+            Level.Enter("ultraman");
+            Tip offer = null;
+            for (int round = 0; round < 12 && offer == null; round++)
             {
-                TipManager.Instance.ShowAdsTip();
-                Wait(0.2f);
-                var offer = Data.tips.FirstOrDefault(t => t.eventLabel != "" && t.messageDetail == Tip);
-                if (offer == null) continue;
-                int coins = Data.userCoinCount, diamonds = Data.userDiamondsCount;
-                int level = Data.heroes["ultraman"].heroLevel, arm = Data.heroes["ultraman"].armLevel, locked = Data.heroes["chiyan"].heroLevel;
-                Confirm();
-                seen.Add(offer.eventLabel);
-                Assert.Equal(coins + (offer.eventLabel == "forCoinsByTip" ? 5000 : 0), Data.userCoinCount);
-                Assert.Equal(diamonds + (offer.eventLabel == "forDiamondsByTip" ? 200 : 0), Data.userDiamondsCount);
-                Assert.Equal(level + (offer.eventLabel == "forUpgradeAllHeros" ? 1 : 0), Data.heroes["ultraman"].heroLevel);
-                Assert.Equal(arm + (offer.eventLabel == "forUpgradeEquips" ? 1 : 0), Data.heroes["ultraman"].armLevel);
-                Assert.Equal(locked, Data.heroes["chiyan"].heroLevel);
+                if (round > 0) { MainPanel.instance.gameStartBtn.gameObject.SetActive(true); Click("gameStartBtn"); Wait(8); Boot.Click("skipBtn"); }
+                Key(KeyCode.J);
+                Wait(9);
+                Boot.Click("skipBtn");
+                Wait(5);
+                Click("getRewardBtn");
+                Wait(0.5f);
+                Boot.Click("skipBtn");
+                offer = Data.tips.FirstOrDefault(t => t.eventLabel != "" && t.messageDetail == Tip);
             }
-            Assert.Equal(4, seen.Count);
+            int coins = Data.userCoinCount, diamonds = Data.userDiamondsCount;
+            int level = Data.heroes["ultraman"].heroLevel, arm = Data.heroes["ultraman"].armLevel, locked = Data.heroes["chiyan"].heroLevel;
+            Confirm();
+            Assert.Equal(coins + (offer.eventLabel == "forCoinsByTip" ? 5000 : 0), Data.userCoinCount);
+            Assert.Equal(diamonds + (offer.eventLabel == "forDiamondsByTip" ? 200 : 0), Data.userDiamondsCount);
+            Assert.Equal(level + (offer.eventLabel == "forUpgradeAllHeros" ? 1 : 0), Data.heroes["ultraman"].heroLevel);
+            Assert.Equal(arm + (offer.eventLabel == "forUpgradeEquips" ? 1 : 0), Data.heroes["ultraman"].armLevel);
+            Assert.Equal(locked, Data.heroes["chiyan"].heroLevel);
         }
 
         [Fact]
