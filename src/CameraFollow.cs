@@ -191,11 +191,12 @@ public class CameraFollow : MonoBehaviour
                 Mathf.Clamp(targetYPos + followDeltaY, 0, targetYPos + followDeltaY),
                 transform.position.z), Time.deltaTime * speed);
             transform.position += Vector3.up * additionalOffset;
-            // Ratchets the left bound up to the target as it advances. For example, LeftClampX 0
-            // and target x 3 makes the bound 3, so the view cannot move back left.
+            // Ratchets the left bound up to the target as it advances, no further than the right
+            // bound. For example, LeftClampX 0 and target x 3 makes the bound 3, so the view cannot
+            // move back left.
             if (!allowBacktrack && targetXPos > LeftClampX && LeftClampX < RightClampX)
             {
-                LeftClampX = targetXPos;
+                LeftClampX = Mathf.Min(targetXPos, RightClampX);
             }
         }
     }

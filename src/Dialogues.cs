@@ -236,7 +236,7 @@ public class Dialogues : MonoBehaviour
 
     void dialogues_handle(int dialogue_index)
     {
-        string[] meg_arr = dialogues_list[dialogue_index].Split(',');
+        string[] meg_arr = dialogues_list[dialogue_index].Split(new[] { ',' }, 3);
         role = meg_arr[0];
         role_name = meg_arr[1];
         role_detail = meg_arr[2];

@@ -53,6 +53,8 @@ public class DragonCombat : MonoBehaviour
             case "attack":
                 if (fireballCount != 0)
                 {
+                    fireballCount--;
+                    DragonAttack();
                     break;
                 }
                 else
@@ -138,7 +140,7 @@ public class DragonCombat : MonoBehaviour
                             LookAtTarget(targets[i].transform);
                         }
                     }
-                    while (0 < fireballCount)
+                    if (0 < fireballCount)
                     {
                         fireballCount--;
                         DragonAttack();

@@ -285,6 +285,7 @@ public class EnemyControl : MonoBehaviour
         Dialogues.onDialogueStart -= DialoguesStart;
         Dialogues.onDialogueEnd -= DialoguesEnd;
         HealthSystem.onHpChange -= OnEnemyHpChange;
+        RemoveHeroHurtListener();
     }
 
     
@@ -304,7 +305,7 @@ public class EnemyControl : MonoBehaviour
         if (fsmIsChange)
         {
             fsmIsChange = false;
-            fsm.enabled = !fsm.enabled;
+            fsm.enabled = true;
         }
     }
     void InitStatus()
@@ -905,7 +906,7 @@ public class EnemyControl : MonoBehaviour
                     Defense();
                     return;
                 }
-                else if (hitCount > 5 && hitCount <= hitCountDoDefence && hitCount % hitCountWithoutDefence == 0
+                else if (hitCount > hitCountToDefence && hitCount <= hitCountDoDefence && hitCount % hitCountWithoutDefence == 0
                     && UnityEngine.Random.Range(0f, 1f) <= hitProToDefence)
                 {
                     if (UnityEngine.Random.Range(0f, 1f) <= defenceToTeleportPro)
@@ -1202,7 +1203,7 @@ public class EnemyControl : MonoBehaviour
             }
         }
 
-        if (enemyAttri.enemyType != EnemyType.Normal && sprintSkill != null)
+        if (enemyAttri.enemyType != EnemyType.Normal && sprintSkill != null && fsm.targetTF != null)
         {
             if (Mathf.Abs(transform.position.x - fsm.targetTF.position.x) <= sprintSkill.range)
             {

@@ -83,6 +83,7 @@ public class FieryDragonPanel : BasePanel
     }
 
     public Coroutine updateSliderCor = null;
+    IEnumerator sliderTween;
     int lastLevel;
     public bool updatePanelIsOn = false;
 
@@ -101,6 +102,7 @@ public class FieryDragonPanel : BasePanel
             if (updateSliderCor != null)
             {
                 StopCoroutine(updateSliderCor);
+                while (sliderTween.MoveNext()) { }  // 返回时立即加完剩余的经验
             }
 
             if (updatePanelIsOn == true)
@@ -566,7 +568,7 @@ public class FieryDragonPanel : BasePanel
         }
 
         lastLevel = UserManager.Instance.userData.fieryDragon.dragonLevel;
-        updateSliderCor = StartCoroutine(SliderTween(exp));
+        updateSliderCor = StartCoroutine(sliderTween = SliderTween(exp));
     }
 
     private void UseDiamonds()
@@ -583,7 +585,7 @@ public class FieryDragonPanel : BasePanel
         lastLevel = UserManager.Instance.userData.fieryDragon.dragonLevel;
 
         UserManager.Instance.userData.userDiamondsCount -= 1;
-        updateSliderCor = StartCoroutine(SliderTween(UserManager.Instance.userData.fieryDragon.diamondsAddExp));
+        updateSliderCor = StartCoroutine(sliderTween = SliderTween(UserManager.Instance.userData.fieryDragon.diamondsAddExp));
     }
 
     public void UpdateDragonSkills()

@@ -180,8 +180,8 @@ public class GamingPanel : BasePanel
     /// <param name="mainHeroDie">是否是主角死亡后的切换</param>
     public void ChangeHero(int btnIndex, bool mainHeroDie = false)
     {
-        // 防止多次点击同一按钮
-        if (heroBtns[btnIndex] == mainBtn)
+        // 防止多次点击同一按钮；已阵亡（按钮禁用）或未上阵的英雄不可切换
+        if (heroBtns[btnIndex] == mainBtn || !heroBtns[btnIndex].enabled || btnIndex >= GameManager.Instance.heros.Count)
             return;
 
         if (!mainHeroDie)// 非主角死亡
@@ -386,6 +386,7 @@ public class GamingPanel : BasePanel
                     {
                         energys[0].value = 0.02f * current;
                         energys[1].value = 0;
+                        energys[2].value = 0;
                     }
                     else if (current <= 100f)
                     {

@@ -53,10 +53,11 @@ public class HealthSystem : MonoBehaviour
         HpUpdateEvent();
     }
     /// <summary>
-    /// MaxHp is set to amount, not increased by it. CurrentHp is not clamped here.
+    /// MaxHp is set to amount, not increased by it; CurrentHp is held at or below it.
     /// </summary>
     public void ExpandMaxHp(int amount) {
         MaxHp = amount;
+        CurrentHp = Mathf.Min(CurrentHp, MaxHp);
         HpUpdateEvent();
     }
 

@@ -2,7 +2,7 @@
  * Controls an enemy's health bar. Regular and elite enemies use their own child slider named
  * "hpSlider", which the static HealthSystem HP event shows on each hit and hides two seconds
  * later. A boss uses the shared GamingPanel slider, which Update refills every frame from
- * HealthSystem. Update also writes the enemy's name and level to the panel. Awake must cache
+ * HealthSystem. Update also writes a boss's name and level to the panel. Awake must cache
  * EnemyControl before HpSlider or UpdateHealth run.
  */
 using UnityEngine;
@@ -80,10 +80,10 @@ public class HealthBar : MonoBehaviour {
             HpSlider.value = (float)base.GetComponent<HealthSystem>().CurrentHp;
             GamingPanel.instance.bossHpText.text = HpSlider.value + "";
         }
-        // This runs for every enemy type whenever the panel exists.
+        // Only a boss writes its name and level to the panel.
         EnemyName enemyName = transform.GetComponent<EnemyControl>().enemyName;
         int level = transform.GetComponent<EnemyControl>().enemyAttri.enemyLevel;
-        if (GamingPanel.instance) {
+        if (GamingPanel.instance && enemyControl.enemyAttri.enemyType == EnemyType.Boss) {
             GamingPanel.instance.bossInfo.text = ReturnEnemyName(enemyName) + " lv:" + level;
         }
     }

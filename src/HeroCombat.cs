@@ -438,13 +438,18 @@ public class HeroCombat : MonoBehaviour {
                         ReleaseSkills(skill1, Skill1CD);
                     }
                     if (healthSystem.CurrentMp > skill2.mpExpend) {
+                        heroControl.isAttacking = false;
                         ReleaseSkills(skill2, Skill2CD);
                     }
                     if (healthSystem.CurrentMp > skill3.mpExpend) {
+                        heroControl.isAttacking = false;
                         ReleaseSkills(skill3, Skill3CD);
                     }
+                    bool isAttacking = heroControl.isAttacking;
+                    heroControl.isAttacking = false;
                     GenerateDragon();
                     Transformation();
+                    heroControl.isAttacking = isAttacking;
                     attackCount = 0;
                     return;
                 }
@@ -644,7 +649,7 @@ public class HeroCombat : MonoBehaviour {
 
     public void Transformation() {
         //如果正在攻击，点击变身按钮，走那个攻击协程。会控制不了角色
-        if(heroControl.isAttacking) {
+        if(heroControl.isAttacking || heroControl.isChangeState || healthSystem.CurrentEnergy < 50) {
             return;
         }
         EventCenter.Broadcast("TransforSkill");
@@ -708,7 +713,7 @@ public class HeroCombat : MonoBehaviour {
         minDefence *= (1 + dfDailyEff);
         maxDefence *= (1 + dfWeeklyEff);
         float reduceDamagePercentageMin = 1.5f * minDefence / (minDefence + 4 * level + 2500);
-        float reduceDamagePercentageMax = 1.5f * minDefence / (maxDefence + 4 * level + 2500);
+        float reduceDamagePercentageMax = 1.5f * maxDefence / (maxDefence + 4 * level + 2500);
         float currentReduceDamagePercentage = UnityEngine.Random.Range(reduceDamagePercentageMin, reduceDamagePercentageMax);
         damage = (int)(damage * (1 - currentReduceDamagePercentage));
         GameManager.Instance.ShowHpTip(transform, damage.ToString(), false);

@@ -20,6 +20,7 @@ public class LevelGuide10 : MonoBehaviour
         EventCenter.RemoveListener(EventsType.ShowChapter2Title, ShowChapter2Title);
 
         UserManager.Instance.userData.chapters[1].isCompleted = true;
+        UserManager.Instance.userData.chapters[GameManager.Instance.choicedChapterIndex].levels[GameManager.Instance.choicedLevelIndex - 1].guideComplete = true;
         IntroductionManager.Instance.ShowIntroduction("Chapter2Title",ShowDialogue);
     }
 

@@ -23,6 +23,7 @@ public class LevelGuide15 : MonoBehaviour
     void ShowCha2EndDialogue()
     {
         EventCenter.RemoveListener(EventsType.ShowCha2EndDialogue, ShowCha2EndDialogue);
+        UserManager.Instance.userData.chapters[GameManager.Instance.choicedChapterIndex].levels[GameManager.Instance.choicedLevelIndex - 1].guideComplete = true;
 
         Dialogues.instance.ShowDialogue("2_prologue.end",ShowChapter3Title);
     }

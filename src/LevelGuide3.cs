@@ -66,6 +66,12 @@ public class LevelGuide3 : MonoBehaviour
         HeroCombat.onDieEvent -= HeroCombat_onDieEvent;
     }
 
+    void OnDestroy()
+    {
+        HeroCombat.onDieEvent -= HeroCombat_onDieEvent;
+        EnemyWaveSystem.onAllWaveDestroy -= PlayMovie3;
+    }
+
     void GameWin()
     {
         TipManager.Instance.ShowTip("该关卡为剧情杀！", null, TextAnchor.MiddleCenter, "提示", string.Empty);

@@ -12,6 +12,7 @@ public class LevelGuide4 : MonoBehaviour
         if (jumpGuideCheck || UserManager.Instance.userData.chapters[GameManager.Instance.choicedChapterIndex].levels[GameManager.Instance.choicedLevelIndex - 1].guideComplete)
         {
             print("该关卡剧情完毕");
+            return;
         }
         EventCenter.AddListener(EventsType.DoShakeScreen, DoShakeScreen);
         EventCenter.AddListener(EventsType.PlayDialogue04jm2, PlayDialogue04jm2);

@@ -19,12 +19,12 @@ public class MainSettingPanel : BasePanel
             canvasGroup = GetComponent<CanvasGroup>();
         exitBtn.onClick.AddListener(() =>
         {
-            OnClosePanel();
+            Helper.MonoSingleton<TipManager>.Instance.ShowTip("确认退出游戏？", Application.Quit, TextAnchor.MiddleCenter, "提示");
         });
 
         continueBtn.onClick.AddListener(() =>
         {
-            Helper.MonoSingleton<TipManager>.Instance.ShowTip("确认退出游戏？", Application.Quit, TextAnchor.MiddleCenter, "提示");
+            OnClosePanel();
         });
         musicVolume.onValueChanged.AddListener(SetMusicVolume);
         sfxVolume.onValueChanged.AddListener(SetSfxVolume);

@@ -350,6 +350,7 @@ public class SkillManager : MonoBehaviour {
 
                 for (int i = 0; i < raycast.Length; i++)
                 {
+                    isCrit = false;
                     LayerMask targetLayerName = raycast[i].collider.gameObject.layer;
                     GlobalAudioPlayer.PlaySFX(skill.skillHitVoice);
                     CreatHitEffect(skill, raycast[i].point, raycast[i].transform, 0.5f);
@@ -382,6 +383,7 @@ public class SkillManager : MonoBehaviour {
                 Collider2D[] collider2Ds = Physics2D.OverlapAreaAll(centerPos, endPos, (1 << enemyLayerMask));
                 for (int i = 0; i < collider2Ds.Length; i++)
                 {
+                    isCrit = false;
                     GlobalAudioPlayer.PlaySFX(skill.skillHitVoice);
                     CreatHitEffect(skill, collider2Ds[i].transform.position, collider2Ds[i].transform, 0.5f);
                     int damage = CalculateDamage(skill, collider2Ds[i].transform, () => isCrit = true);

@@ -252,7 +252,7 @@ public class UpdateRolePanel : BasePanel
     private void UpgradeTenLevel()
     {
         AdsManager.Instance.YouMengTally("clickUpgradeTenLevelTimes");
-        if (UserManager.Instance.userData.orangeExpCardNum <= 0)
+        if (expCardCount <= 0)
         {
             TipManager.Instance.ShowTip("您的经验卡数量不足！");
             return;
@@ -266,7 +266,7 @@ public class UpdateRolePanel : BasePanel
     private void UpgradeOneLevel()
     {
         AdsManager.Instance.YouMengTally("clickUpgradeOneLevelTimes");
-        if (UserManager.Instance.userData.orangeExpCardNum <= 0)
+        if (expCardCount <= 0)
         {
             TipManager.Instance.ShowTip("您的经验卡数量不足！");
             return;
@@ -275,7 +275,7 @@ public class UpdateRolePanel : BasePanel
         int level = UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].heroLevel;
         while (UserManager.Instance.userData.heroes[GameManager.Instance.choicedHeroName].heroLevel < (level + 1))
         {
-            if (UserManager.Instance.userData.orangeExpCardNum <= 0)
+            if (expCardCount <= 0)
             {
                 TipManager.Instance.ShowTip("您的经验卡数量不足！");
                 break;
@@ -284,9 +284,21 @@ public class UpdateRolePanel : BasePanel
         }
     }
 
+    /// <summary>
+    /// 各色经验卡的总数
+    /// </summary>
+    private int expCardCount
+    {
+        get
+        {
+            UserData data = UserManager.Instance.userData;
+            return data.greenExpCardNum + data.blueExpCardNum + data.redExpCardNum + data.purpleExpCardNum + data.orangeExpCardNum;
+        }
+    }
+
     private void UseExpCard()
     {
-        if (UserManager.Instance.userData.orangeExpCardNum <= 0)
+        if (expCardCount <= 0)
         {
             TipManager.Instance.ShowTip("您的经验卡数量不足！");
             return;

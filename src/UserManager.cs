@@ -205,6 +205,8 @@ public class UserManager : MonoBehaviour
         WWW www = new WWW(Application.streamingAssetsPath + "/" + fileName);
 
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+            yield break;
 
         File.WriteAllBytes(filePath + fileName, www.bytes);
 
@@ -223,7 +225,6 @@ public class UserManager : MonoBehaviour
             return;
         }
         CheckDB(initialFileName);
-        PlayerPrefs.SetInt("GameinitialDataLoaded", 1);
     }
 
     void LoadIGameConfigData()
@@ -240,6 +241,8 @@ public class UserManager : MonoBehaviour
             sr.Close();
             UserData userData=JsonMapper.ToObject<UserData>(gameData);
             SetGame(userData);
+            if (fileName == initialFileName)
+                PlayerPrefs.SetInt("GameinitialDataLoaded", 1);
             Debug.Log("读取"+ fileName + "成功");
         }
     }

@@ -215,7 +215,7 @@ namespace GameTests
             // Damage: 10 per enemy level (level 6 here) + the skill's 10, less the hero's defence share.
             int damage = 10 * 6 + 10, level = Ultraman.heroLevel;
             float min = Ultraman.minDefence, max = Ultraman.maxDefence;
-            float r1 = 1.5f * min / (min + 4 * level + 2500), r2 = 1.5f * min / (max + 4 * level + 2500);
+            float r1 = 1.5f * min / (min + 4 * level + 2500), r2 = 1.5f * max / (max + 4 * level + 2500);
             int lo = (int)(damage * (1 - Math.Max(r1, r2))), hi = (int)(damage * (1 - Math.Min(r1, r2)));
             Assert.InRange(before - hp.CurrentHp, hits * lo, hits * hi);
             Assert.True(lo < damage, "defence takes its share");
@@ -236,6 +236,11 @@ namespace GameTests
             GM.mainHero.transform.position = new Vector3(40, 0, 0);
             Wait(4);
             Assert.InRange(camera.transform.position.x, 29.9f, 30f);
+            camera.GetComponent<CameraFollow>().allowBacktrack = false;   // the view no longer goes back left,
+            Wait(1);
+            GM.mainHero.transform.position = new Vector3(0, 0, 0);
+            Wait(4);
+            Assert.InRange(camera.transform.position.x, 29.9f, 30f);      // nor past the right limit
         }
 
         [Fact]
@@ -349,7 +354,13 @@ namespace GameTests
                 if (mainBar) b.AddComponent<HealthBar>(); else b.AddComponent<BossHealthBar>();
                 return b;
             }
-            EnterLevel(new Func<GameObject>[] { () => Boss("boss1", false) }, new Func<GameObject>[] { () => Boss("boss2", true) });
+            GameObject Minion()   // an enemy with a bar of its own, a level below the bosses'
+            {
+                var m = Passive(Enemy("minion", 16));
+                m.AddComponent<HealthBar>();
+                return m;
+            }
+            EnterLevel(new Func<GameObject>[] { () => Boss("boss1", false) }, new Func<GameObject>[] { () => Boss("boss2", true), Minion });
             int kills = 0, bossKills = 0;
             EventCenter.AddListener("KillEnemies", () => kills++);
             EventCenter.AddListener("KillBoss", () => bossKills++);
@@ -473,6 +484,8 @@ namespace GameTests
             Assert.InRange(dragons[0].transform.position.x, -4.1f, -3.9f);
             Assert.Equal(180, dragons[0].transform.eulerAngles.y);   // it faces the nearest enemy
             Wait(1.4f);
+            Assert.Equal(2, hits);   // one fireball an attack cycle (a second each)
+            Wait(2);
             // Three fireballs home on the enemies, each dealing the dragon's damage for its level.
             int lv = UserManager.Instance.userData.fieryDragon.dragonLevel;
             int damage = (int)((1 + lv / 100f) * (Mathf.Pow(lv, 2.4f) + 100) * (1 + 4f * lv / (5 * (lv + 100))));

@@ -97,11 +97,19 @@ namespace GameTests
 
             Wait(1);
             int hp = Health(Hero).MaxHp;
-            Key(KeyCode.P);                                    // transform
+            Key(KeyCode.P);                                    // under 50 energy: refused
+            Assert.False(Hero.GetComponent<HeroControl>().isChangeState);
+            Health(Hero).AddEnergy(50);                        // as a longer fight builds it up
+            Key(KeyCode.P);                                    // transform, once
+            Key(KeyCode.P);
             Assert.True(Hero.GetComponent<HeroControl>().isChangeState);
             Assert.Equal(4 * hp, Health(Hero).MaxHp);
             Key(KeyCode.I);                                    // call the dragon
             Assert.NotNull(GameObject.Find("smallDragonPrefab(Clone)"));
+            Wait(11);                                          // 5 energy a second
+            Assert.False(Hero.GetComponent<HeroControl>().isChangeState);
+            Assert.Equal(hp, Health(Hero).MaxHp);
+            Assert.Equal(Vector3.one, Hero.transform.localScale);
 
             Wait(2);
             var chiyan = Game.heros["chiyan"].gameObject;
@@ -115,6 +123,16 @@ namespace GameTests
             Click("heroIcon0/ultraman");
             Wait(1);
             Assert.Equal("ultraman", Hero.name);
+        }
+
+        [Fact]
+        public void TheFourthBlowOfAComboReleasesTheAffordableSkillsThenCallsTheDragon()
+        {
+            Enter(new[] { One(-6) }, 10, "ultraman");
+            for (int i = 0; i < 4; i++) { Key(KeyCode.J); Wait(0.6f); }
+            Assert.Contains(Hud + "firstHeroMpCount: 30%", Screen);   // skill 1 (30) and skill 2 (40) of 100
+            Assert.Contains(Hud + "skill2/Text: ", Screen);
+            Assert.NotNull(GameObject.Find("smallDragonPrefab(Clone)"));
         }
 
         [Fact]
@@ -185,6 +203,20 @@ namespace GameTests
             Assert.Contains("MainPanel(Clone)/", Screen);
         }
 
+        [Fact]
+        public void TheNextHeroTakesOverFromTheDeadOneAndKeysSwitchToNoDeadOrAbsentHero()
+        {
+            Enter(new[] { One(2, true) }, 1000, "ultraman", "chiyan");
+            for (int i = 0; i < 300 && Hero.name != "chiyan"; i++) Engine.Step();
+            Assert.Equal(1, Game.aliveHeroCount);
+            Key(KeyCode.Alpha1);                               // the dead hero's key
+            Key(KeyCode.Alpha3);                               // no third hero
+            Wait(0.5f);
+            Assert.Equal("chiyan", Hero.name);
+            Assert.True(Hero.activeSelf);
+            Assert.DoesNotContain("GameFailPanel(Clone)/", Screen);
+        }
+
         [Theory]
         [InlineData(1, 2)]
         [InlineData(3, 1)]
@@ -218,6 +250,7 @@ namespace GameTests
             Start();
             PlayerPrefs.SetInt("Introduction", 1);
             PlayerPrefs.SetInt("ultramanheroLevel", 60);
+            PlayerPrefs.SetInt("ultramanarmorLevel", 50);
             Start();
             Level.Hero("ultraman", 1000);
             Level.Build(() =>
@@ -231,9 +264,10 @@ namespace GameTests
             Wait(1);
             Level.Enter("ultraman");
             var a = UserManager.Instance.userData.heroes["ultraman"];
-            float low = 1.5f * a.minDefence / (a.maxDefence + 4 * 60 + 2500), high = 1.5f * a.minDefence / (a.minDefence + 4 * 60 + 2500);
+            // The share cut runs from the minimum defence's to the maximum defence's.
+            float low = 1.5f * a.minDefence / (a.minDefence + 4 * 60 + 2500), high = 1.5f * a.maxDefence / (a.maxDefence + 4 * 60 + 2500);
             Assert.InRange(Health(Hero).MaxHp - Health(Hero).CurrentHp, (int)(310 * (1 - high)), (int)(310 * (1 - low)));
-            Assert.True(high > 0.05f);
+            Assert.True(low > 0.1f && high - low > 0.1f);
 
             var combat = Hero.GetComponent<HeroCombat>();
             int Hit(float crit)

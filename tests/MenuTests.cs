@@ -211,6 +211,11 @@ namespace GameTests
             Assert.Contains("/currentAttack: 8\n", Screen);
             Assert.Contains("/currentExpNum: (100 / 200)\n", Screen);
             Assert.Contains("/blueExpCardNum: x0\n", Screen);
+            Data.greenExpCardNum = 2;               // no orange card: the one-level upgrade spends a green one
+            Click("updateOneLevelBtn");
+            Wait(3);
+            Assert.Contains("/heroLevel: 等级：  3\n", Screen);
+            Assert.Equal(1, Data.greenExpCardNum);
             Click("blueCard");
             Wait(0.2f);
             Assert.Equal("蓝色经验卡不足", Tip);
@@ -283,6 +288,18 @@ namespace GameTests
             Assert.Contains("UpdateEquipPanel(Clone)/energyStoneExpCount: 60%\n", Screen);
         }
     
+        [Fact]
+        public void APlayersDataFileThatCouldNotBeReadIsReadOnTheNextRun()
+        {
+            var file = System.IO.Path.Combine(Application.streamingAssetsPath, "InitialUserData.json");
+            System.IO.File.Move(file, file + ".away");
+            try { Start(); } finally { System.IO.File.Move(file + ".away", file); }
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Save, "InitialUserData.json")));
+            Start();
+            Assert.True(Data.chapters[0].levels[0].isUnlucked);
+            Assert.Equal(1000, Data.userCoinCount);
+        }
+
         [Fact]
         public void SecondRunShowsTheCoinsDiamondsAndPowerTheFirstLeft()
         {

@@ -91,6 +91,10 @@ namespace GameTests
             Assert.Equal(1, Time.timeScale);
             Assert.Equal(1, PlayerPrefs.GetInt("dragonAttackAddition"));
             Assert.Equal(1000 - 824, Data.fieryDragon.dragonExp);
+            Click("useGreenBlockBtn");
+            Click("FieryDragonPanel(Clone)/BG/ReturnBtn");    // before the bar has filled: the block's exp is all there
+            Assert.Equal(1000 - 824 + 50, Data.fieryDragon.dragonExp);
+            Assert.Equal(1, Data.greenBlockCount);
         }
 
         [Fact]
@@ -273,19 +277,19 @@ namespace GameTests
             Assert.Equal(0.3f, GlobalAudioPlayer.audioPlayer.musicSource.volume);
             Assert.Equal(0.6f, GlobalAudioPlayer.audioPlayer.sfxSource.volume);
             Assert.Equal(0.3f, PlayerPrefs.GetFloat("SetMusicVolume"));
-            Click("ContinueBtn");
+            Click("ExitBtn");
             Wait(0.5f);
             Assert.Equal("确认退出游戏？", Tip);
             Click("cancelBtn");
             Assert.False(Application.quitRequested);
-            Click("ExitBtn");
+            Click("ContinueBtn");
             Wait(0.5f);
-            Assert.DoesNotContain("ContinueBtn]", Screen);
+            Assert.DoesNotContain("ExitBtn]", Screen);
             Click("mainSettingBtn");
             Wait(0.5f);
             Assert.Equal(0.3f, p.musicVolume.value);
             Assert.Equal(0.6f, p.sfxVolume.value);
-            Click("ContinueBtn");
+            Click("ExitBtn");
             Wait(0.5f);
             Confirm();
             Assert.True(Application.quitRequested);

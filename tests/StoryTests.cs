@@ -159,6 +159,7 @@ namespace GameTests
             Wait(5);
             Assert.Contains("introduction: 第二章", Screen);
             Assert.True(UserManager.Instance.userData.chapters[1].isCompleted);
+            Assert.True(LevelData(1, 5).guideComplete);           // played once: a replay leaves it out
             Wait(6);
             Assert.Contains("一只小火龙从蛋里孵了出来", Screen);
             Click("skipBtn");
@@ -207,6 +208,17 @@ namespace GameTests
             Assert.False(click.whiteScreen.gameObject.activeSelf);
             Assert.Contains("一道强光闪过", Screen);
             Assert.True(LevelData(0, 4).guideComplete);
+
+            Click("skipBtn");                                  // the level played again: no flash, no dialogue
+            GameManager.Instance.choicedChapterIndex = 0;
+            GameManager.Instance.choicedLevelIndex = 4;
+            SceneManager.LoadScene("Loading");
+            Wait(8);
+            WinAndCollect();
+            Wait(0.5f);
+            Assert.False(click.whiteScreen.gameObject.activeSelf);
+            Wait(3);
+            Assert.DoesNotContain("一道强光闪过", Screen);
         }
 
         [Fact]
@@ -240,7 +252,7 @@ namespace GameTests
             Level.Build(() => new[] { boss = Level.Enemy(2, strikes, !strikes) });
             SceneManager.sceneLoaded += (scene, mode) =>
             {
-                if (!scene.name.StartsWith("Level")) return;
+                if (scene.name != "Level0_3") return;
                 boss.GetComponent<Collider2D>().enabled = false;
                 boss.GetComponent<FSMBase>().enabled = false;
                 boss.GetComponentInChildren<SkeletonAnimation>(true).state.Start += e => anims.Add(e.Animation.Name);
@@ -292,6 +304,23 @@ namespace GameTests
             Assert.Contains("该关卡为剧情杀！", Screen);
             Wait(9);
             Assert.Contains("getRewardBtn", Screen);
+        }
+
+        [Fact]
+        public void LeavingTheBossLevelLeavesItsStoryBehind()
+        {
+            BossLevel(false, new List<string>());
+            Key(KeyCode.Y);
+            Click("giveUpBtn");
+            Click("exitBtn");
+            Wait(1);
+            GameManager.Instance.choicedLevelIndex = 1;       // another level, won by killing its enemy
+            Level.Enter();
+            Key(KeyCode.J);
+            Wait(1);
+            Assert.DoesNotContain("该关卡为剧情杀！", Screen);
+            Wait(9);
+            Assert.Equal(3, PlayerPrefs.GetInt("0-1getStarCount"));
         }
 
         [Fact]
@@ -347,6 +376,7 @@ namespace GameTests
             Wait(0.2f);
             Key(KeyCode.JoystickButton0);
             Assert.True(UserManager.Instance.userData.chapters[2].isCompleted);
+            Assert.True(LevelData(2, 5).guideComplete);
             Wait(2);
             Assert.Contains("introduction: 第三章", Screen);
             Wait(8);
