@@ -81,9 +81,9 @@ public class HealthBar : MonoBehaviour {
             GamingPanel.instance.bossHpText.text = HpSlider.value + "";
         }
         // Only a boss writes its name and level to the panel.
-        EnemyName enemyName = transform.GetComponent<EnemyControl>().enemyName;
-        int level = transform.GetComponent<EnemyControl>().enemyAttri.enemyLevel;
         if (GamingPanel.instance && enemyControl.enemyAttri.enemyType == EnemyType.Boss) {
+            EnemyName enemyName = transform.GetComponent<EnemyControl>().enemyName;
+            int level = transform.GetComponent<EnemyControl>().enemyAttri.enemyLevel;
             GamingPanel.instance.bossInfo.text = ReturnEnemyName(enemyName) + " lv:" + level;
         }
     }
