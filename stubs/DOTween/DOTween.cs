@@ -32,9 +32,7 @@ namespace DG.Tweening
         static System.Random random = new System.Random(1);
         internal static float Random01() => (float)random.NextDouble();
 
-#pragma warning disable CA2255
         [System.Runtime.CompilerServices.ModuleInitializer]
-#pragma warning restore CA2255
         internal static void Init()
         {
             Engine.FrameHooks += UpdateAll;

@@ -112,7 +112,7 @@ namespace Spine
     /// <summary>What a skeleton is made of; here only its animations, known by name.</summary>
     public class SkeletonData
     {
-        /// <summary>Length in seconds of each animation by name, for every skeleton (tests set it).</summary>
+        /// <summary>Length in seconds of each animation by name, for every skeleton (a test may set it).</summary>
         public static readonly Dictionary<string, float> Durations = new Dictionary<string, float>();
         /// <summary>Length of an animation with no entry in Durations.</summary>
         public const float DefaultDuration = 1f;
@@ -164,13 +164,11 @@ namespace Spine.Unity
         static readonly List<SkeletonPlayer> players = new List<SkeletonPlayer>();
         static bool hooked;
 
-#pragma warning disable CA2255 // registering with the engine stand-in when the assembly loads is the intent
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
             Engine.ResetHooks += () => players.Clear();
         }
-#pragma warning restore CA2255
 
         SkeletonPlayer(Behaviour owner, Func<float> timeScale)
         {

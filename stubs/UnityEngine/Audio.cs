@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>A sound asset; art and sound are not here, so clips are blank placeholders with a name and a
-    /// length (0 unless made with Create).</summary>
+    /// length of 0.</summary>
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
@@ -56,7 +56,6 @@ namespace UnityEngine
                 if (!s.isPlaying) sounding.Remove(s);
         }
 
-#pragma warning disable CA2255 // the stand-in registers its engine hooks when it loads
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {

@@ -77,7 +77,6 @@ namespace UnityEngine
             return tmin;
         }
 
-#pragma warning disable CA2255 // the stand-in registers its engine hooks when it loads
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
@@ -175,8 +174,8 @@ namespace UnityEngine
             return Colliders(layerMask).Where(c => c.OverlapsBox(min, max)).ToArray();
         }
 
-        /// <summary>Every collider the ray meets within distance, nearest first; one starting inside the ray's
-        /// origin is hit at distance 0.</summary>
+        /// <summary>Every collider the ray meets within distance, nearest first; one that holds the ray's origin
+        /// is hit at distance 0.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var dir = direction.normalized;

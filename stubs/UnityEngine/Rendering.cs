@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>An orthographic camera looking down -z, unrotated.</summary>
+    /// <summary>An orthographic camera looking down +z, unrotated.</summary>
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
@@ -57,7 +57,6 @@ namespace UnityEngine
             set => mat = value;
         }
 
-#pragma warning disable CA2255 // the stand-in registers its engine hooks when it loads
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init() => Engine.Concrete[typeof(Renderer)] = typeof(SpriteRenderer);
     }
