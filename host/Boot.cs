@@ -26,8 +26,7 @@ namespace GameHost
             ResetStatics();
             if (saveFolder != null) Application.persistentDataPath = saveFolder;
             else PlayerPrefs.Load();
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             GameObject gameRoot = null;
             foreach (var name in Roots)
@@ -114,7 +113,7 @@ namespace GameHost
             foreach (Transform c in t) Dump(c, sb);
         }
 
-        /// <summary>Runs one input command; false for quit.</summary>
+        /// <summary>Runs one input command; false for quit or once the game has asked to quit.</summary>
         public static bool Command(string line)
         {
             var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);

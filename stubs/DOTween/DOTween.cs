@@ -189,11 +189,11 @@ namespace DG.Tweening
         internal static Tweener Rotate(Transform target, float duration, Vector3 to)
         {
             Vector3 from = default, delta = default;
-            Func<float, float, float> d = (a, b) => { float x = ((b - a) % 360 + 540) % 360 - 180; return x; };
+            Func<float, float, float> shortTurn = (a, b) => ((b - a) % 360 + 540) % 360 - 180;
             return new Tweener(target, duration, () =>
             {
                 from = target.eulerAngles;
-                delta = new Vector3(d(from.x, to.x), d(from.y, to.y), d(from.z, to.z));
+                delta = new Vector3(shortTurn(from.x, to.x), shortTurn(from.y, to.y), shortTurn(from.z, to.z));
             }, e => target.eulerAngles = from + delta * e, () => target.eulerAngles = to);
         }
     }

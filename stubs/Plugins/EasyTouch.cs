@@ -1,7 +1,8 @@
 // Stand-in for the Easy Touch Controls plug-in (ETCJoystick, ETCButton), written from what the scripts call.
 // Not the plug-in's code. The project's copy of the plug-in was modified so that ETCButton.onDown passes a string
 // (the button's object name); this stand-in does the same. There is no touch screen here: the stick and the
-// buttons are driven by the keyboard keys of UnityEngine.Input (see ETCJoystick.Keys and ETCButton.KeyMap).
+// buttons are driven by the keyboard keys of UnityEngine.Input (see ETCJoystick's Left, Right, Up and
+// Down, and ETCButton.KeyMap).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -73,7 +74,7 @@ public class ETCButton : MonoBehaviour
 
     /// <summary>The key standing for each button, by the object names the scripts look for (HeroCombat's skill
     /// buttons, UpdateEquipPanel's two upgrade buttons). They avoid the keys the scripts read themselves
-    /// (K, L, U, I, P, Y, N, 1-3, arrows, WASD, Return, Escape, joystick button 0).</summary>
+    /// (K, L, U, I, P, Y, N, 1-3, arrows, Return, Escape, joystick button 0) and the stick's WASD.</summary>
     public static readonly Dictionary<string, KeyCode> KeyMap = new Dictionary<string, KeyCode>
     {
         { "normalAttack", KeyCode.J },

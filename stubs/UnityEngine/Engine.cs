@@ -263,8 +263,7 @@ namespace UnityEngine
             }
             foreach (Transform child in src.transform)
             {
-                var cc = CloneTree(child.gameObject, map);
-                cc.transform.SetParent(dt, false);
+                CloneTree(child.gameObject, map).transform.SetParent(dt, false);
             }
             return go;
         }

@@ -123,11 +123,11 @@ namespace UnityEngine
                 double ex = Math.Abs(sinx) >= 1 ? Math.PI / 2 * Math.Sign(sinx) : Math.Asin(sinx);
                 double ey = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
                 double ez = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-                return new Vector3(Norm(R((float)(ex * Mathf.Rad2Deg))), Norm(R((float)(ey * Mathf.Rad2Deg))), Norm(R((float)(ez * Mathf.Rad2Deg))));
+                return new Vector3(Norm(SnapToWhole((float)(ex * Mathf.Rad2Deg))), Norm(SnapToWhole((float)(ey * Mathf.Rad2Deg))), Norm(SnapToWhole((float)(ez * Mathf.Rad2Deg))));
             }
             set => this = Euler(value);
         }
-        static float R(float a) { float r = (float)Math.Round(a); return Math.Abs(a - r) < 1e-3f ? r : a; }
+        static float SnapToWhole(float a) { float r = (float)Math.Round(a); return Math.Abs(a - r) < 1e-3f ? r : a; }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -144,8 +144,7 @@ namespace UnityEngine
             if (q.IsIdentity) return v;
             var u = new Vector3(q.x, q.y, q.z);
             var t = 2f * Vector3.Cross(u, v);
-            var r = v + q.w * t + Vector3.Cross(u, t);
-            return r;
+            return v + q.w * t + Vector3.Cross(u, t);
         }
         public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);

@@ -66,7 +66,6 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static Dictionary<string, JsonElement> raw = new Dictionary<string, JsonElement>();
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
         static bool loaded;
@@ -77,8 +76,7 @@ namespace UnityEngine
             values.Clear();
             loaded = true;
             if (!File.Exists(FilePath)) return;
-            raw = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath));
-            foreach (var kv in raw)
+            foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)))
                 values[kv.Key] = kv.Value.ValueKind == JsonValueKind.String ? kv.Value.GetString()
                     : kv.Value.TryGetInt32(out int i) && !kv.Value.GetRawText().Contains('.') && !kv.Value.GetRawText().Contains('E') ? i : (object)(float)kv.Value.GetDouble();
         }
