@@ -1,4 +1,4 @@
-// Job 14 (enemies in waves, their AI, death, drops, camera, bosses, projectiles, props, doors, the dragon) and issue 4's wave/FSM tests: a small level 1-1 built
+// Enemies in waves, their AI, death, drops, camera, bosses, projectiles, props, doors, the dragon: a small level 1-1 built
 // from the project's real classes when the Loading scene brings it in.
 using System;
 using System.Collections.Generic;
@@ -107,8 +107,7 @@ namespace GameTests
                 camera = new GameObject("Main Camera") { tag = "MainCamera" };
                 camera.AddComponent<Camera>();
                 Child(camera, "EnviromentCamera");
-                var follow = camera.AddComponent<CameraFollow>();
-                follow.RightClampX = 30;
+                camera.AddComponent<CameraFollow>().RightClampX = 30;
                 new GameObject("heroSpawnPoint");
                 UserManager.Instance.heroesSprite["ultraman"] = new HeroSprite { name = "ultraman", heroPrefab = HeroPrefab() };
                 var system = new GameObject("EnemyWaveSystem").AddComponent<EnemyWaveSystem>();
@@ -160,7 +159,7 @@ namespace GameTests
         static float Peak(Func<float> f, float seconds)
         {
             float m = float.MinValue;
-            for (int i = 0; i < seconds * 30; i++) { UnityEngine.Engine.Step(); m = Math.Max(m, f()); }
+            for (int i = 0; i < seconds / UnityEngine.Engine.FrameStep; i++) { UnityEngine.Engine.Step(); m = Math.Max(m, f()); }
             return m;
         }
 
@@ -206,8 +205,7 @@ namespace GameTests
             int before = hp.CurrentHp;
 
             Wait(1);
-            float x1 = enemy.transform.position.x;
-            Assert.True(x1 < 9, "the enemy chases the hero");
+            Assert.True(enemy.transform.position.x < 9, "the enemy chases the hero");
             Wait(5);
             Assert.InRange(enemy.transform.position.x - GM.mainHero.transform.position.x, 1.5f, 3f);   // in the skill's range
             Assert.True(hits > 0, "the enemy attacks in range");
@@ -278,7 +276,6 @@ namespace GameTests
             Assert.Equal(0.34f, gameDrop.sparProbability, 3);
             Assert.Equal(0.3f, gameDrop.buffGoodsProbability, 3);
 
-            var enemyPos = waves[0][0].transform.position;
             Kill(waves[0][0]);
             Wait(1);
             var coins = UnityEngine.Object.FindObjectsOfType<GameDropGoods>().Where(g => g.gameObject != coin).ToList();

@@ -1,4 +1,4 @@
-// Job 18: story dialogues, intro and chapter titles, level tutorials and guides.
+// Story dialogues, intro and chapter titles, level tutorials and guides.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +52,7 @@ namespace GameTests
             var names = new[] { "PlayerJoystick", "normalAttack", "skill1", "skill2", "skill3", "dragonSkill", "powerSkill" };
             gp.controlBtns = names.Select(n => Child(hud, n)).ToArray();
             gp.controlBtns[0].AddComponent<ETCJoystick>();
-            gp.energys = names.Take(3).Select(n => Child(hud, "energy").AddComponent<Slider>()).ToArray();
+            gp.energys = Enumerable.Range(0, 3).Select(_ => Child(hud, "energy").AddComponent<Slider>()).ToArray();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 if (!scene.name.StartsWith("Level")) return;
@@ -130,8 +130,7 @@ namespace GameTests
         {
             Start();
             Kit(level => level.AddComponent<LevelGuide1>());
-            var steps = Child(GameObject.Find("GameRoot"), "Guide1").AddComponent<MakeGuide>();
-            steps.guideList.Add(new GuideUI(null, "GameRoot/Canvas/MainPanel(Clone)/taskBtn"));
+            Child(GameObject.Find("GameRoot"), "Guide1").AddComponent<MakeGuide>().guideList.Add(new GuideUI(null, "GameRoot/Canvas/MainPanel(Clone)/taskBtn"));
             Click("startBtn");
             Wait(22);
             Click("skipBtn");
