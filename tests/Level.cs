@@ -38,8 +38,7 @@ namespace GameTests
             var go = new GameObject(name) { layer = 9 };
             go.SetActive(false);
             Object.DontDestroyOnLoad(go);
-            var body = go.AddComponent<Rigidbody2D>();
-            body.gravityScale = 0;
+            go.AddComponent<Rigidbody2D>().gravityScale = 0;
             go.AddComponent<BoxCollider2D>();
             Child(go, "Collider").AddComponent<BoxCollider2D>();
             var skin = Child(go, "skeleton");
@@ -95,8 +94,7 @@ namespace GameTests
                 new GameObject("heroSpawnPoint").transform.position = new Vector3(-1, 0, 0);
                 var system = new GameObject("EnemyWaveSystem");
                 system.SetActive(false);
-                var ws = system.AddComponent<EnemyWaveSystem>();
-                ws.EnemyWaves = System.Array.ConvertAll(waves, w => new EnemyWave { EnemyList = new List<GameObject>(w()) });
+                system.AddComponent<EnemyWaveSystem>().EnemyWaves = System.Array.ConvertAll(waves, w => new EnemyWave { EnemyList = new List<GameObject>(w()) });
                 system.SetActive(true);
                 Hud();
             };
@@ -151,8 +149,7 @@ namespace GameTests
             var menu = MainPanel.instance;
             foreach (var name in team)
             {
-                var b = Child(menu.choiceHeroPanel.gameObject, name).AddComponent<Button>();
-                menu.roleChoicedBtns.Add(b);
+                menu.roleChoicedBtns.Add(Child(menu.choiceHeroPanel.gameObject, name).AddComponent<Button>());
             }
             menu.gameStartBtn.gameObject.SetActive(true);
             Boot.Click("gameStartBtn");

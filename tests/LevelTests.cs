@@ -96,19 +96,19 @@ namespace GameTests
             Assert.True(GamingPanel.instance.energys[0].value > 0);
 
             Wait(1);
-            int hp = Health(Hero).MaxHp;
+            int maxHp = Health(Hero).MaxHp;
             Key(KeyCode.P);                                    // under 50 energy: refused
             Assert.False(Hero.GetComponent<HeroControl>().isChangeState);
             Health(Hero).AddEnergy(50);                        // as a longer fight builds it up
             Key(KeyCode.P);                                    // transform, once
             Key(KeyCode.P);
             Assert.True(Hero.GetComponent<HeroControl>().isChangeState);
-            Assert.Equal(4 * hp, Health(Hero).MaxHp);
+            Assert.Equal(4 * maxHp, Health(Hero).MaxHp);
             Key(KeyCode.I);                                    // call the dragon
             Assert.NotNull(GameObject.Find("smallDragonPrefab(Clone)"));
             Wait(11);                                          // 5 energy a second
             Assert.False(Hero.GetComponent<HeroControl>().isChangeState);
-            Assert.Equal(hp, Health(Hero).MaxHp);
+            Assert.Equal(maxHp, Health(Hero).MaxHp);
             Assert.Equal(Vector3.one, Hero.transform.localScale);
 
             Wait(2);
@@ -265,7 +265,7 @@ namespace GameTests
             Level.Enter("ultraman");
             var a = UserManager.Instance.userData.heroes["ultraman"];
             // The share cut runs from the minimum defence's to the maximum defence's.
-            float low = 1.5f * a.minDefence / (a.minDefence + 4 * 60 + 2500), high = 1.5f * a.maxDefence / (a.maxDefence + 4 * 60 + 2500);
+            float low = 1.5f * a.minDefence / (a.minDefence + 4 * a.heroLevel + 2500), high = 1.5f * a.maxDefence / (a.maxDefence + 4 * a.heroLevel + 2500);
             Assert.InRange(Health(Hero).MaxHp - Health(Hero).CurrentHp, (int)(310 * (1 - high)), (int)(310 * (1 - low)));
             Assert.True(low > 0.1f && high - low > 0.1f);
 

@@ -289,7 +289,7 @@ namespace GameTests
         }
     
         [Fact]
-        public void APlayersDataFileThatCouldNotBeReadIsReadOnTheNextRun()
+        public void InitialDataThatCouldNotBeCopiedIsCopiedOnTheNextRun()
         {
             var file = System.IO.Path.Combine(Application.streamingAssetsPath, "InitialUserData.json");
             System.IO.File.Move(file, file + ".away");

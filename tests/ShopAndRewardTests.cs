@@ -53,7 +53,7 @@ namespace GameTests
         public void DragonUnlocksAfterThreeAdsThenFeedsUndoesAndTakesABuff()
         {
             ToMenu();
-            var p = DragonPanel();
+            DragonPanel();
             Data.greenBlockCount = 2;
             Click("fireDragonBtn");
             Wait(0.5f);
@@ -377,7 +377,7 @@ namespace GameTests
         {
             ToMenu();
             WireFreeButtons();
-            var p = DragonPanel();
+            DragonPanel();
             Data.hasFieryDragon = true;
             Data.userDiamondsCount = 1;
             Click("addCoinBtn");
